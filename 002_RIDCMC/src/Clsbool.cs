@@ -1,0 +1,33 @@
+using System;
+namespace RIDCMC
+{
+    public class Clsbool
+    {
+        private bool strValue;
+        //定义一个事件，响应属性值改变的情况
+        public event EventHandler ValueChanged;
+        //属性值改变时要进行的操作
+        public bool StrValue
+        {
+            get { return strValue; }
+            // Every set raises ValueChanged, even when the new value equals the old one.
+            set
+            {
+                strValue = value;
+                OnValueChange();
+            }
+        }
+        //触发属性值改变的事件方法
+        private void OnValueChange()
+        {
+            if (ValueChanged != null)
+            {
+                ValueChanged(this, null);
+            }
+        }
+        /// <summary>
+        /// A plain field, so changing it raises no event.
+        /// </summary>
+        public bool led = false;
+    }
+}
