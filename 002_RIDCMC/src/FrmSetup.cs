@@ -1,1860 +1,330 @@
 using System;
-using System.Collections.Generic;
+using System.Text;
 using System.Windows.Forms;
+using FarPoint.Win.Spread;
+using FarPoint.Win.Spread.CellType;
 using Language;
+using BaseData;
 
 namespace RIDCMC
 {
     public partial class FrmSetup : System.Windows.Forms.Form
-    {        
+    {
+        #region 寄存器地址
         /// <summary>
-        /// Builds two grids: fp_Serial has 21 rows (three link combos, controller address, module
-        /// count 0-32, sixteen module address rows); fp_Name has 16 module rows by 13 name columns.
+        /// 参数块：Com_Set[3,2]（6 个寄存器）、address、number、add[32]，共 40 个寄存器
         /// </summary>
-        private void InitializeComponent()
-        {
-            FarPoint.Win.Spread.CellType.ComboBoxCellType comboBoxCellType15 = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
-            FarPoint.Win.Spread.CellType.ComboBoxCellType comboBoxCellType16 = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
-            FarPoint.Win.Spread.CellType.ComboBoxCellType comboBoxCellType17 = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
-            FarPoint.Win.Spread.CellType.ComboBoxCellType comboBoxCellType18 = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
-            FarPoint.Win.Spread.CellType.ComboBoxCellType comboBoxCellType19 = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
-            FarPoint.Win.Spread.CellType.ComboBoxCellType comboBoxCellType20 = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType1 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType2 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType3 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType4 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType5 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType6 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType7 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType8 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType9 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType10 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType11 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType12 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType13 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType14 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType15 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType16 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType17 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType18 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType19 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType20 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType21 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType22 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType23 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType24 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType25 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType26 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType27 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType28 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType29 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType30 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType31 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType32 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType33 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.NumberCellType numberCellType34 = new FarPoint.Win.Spread.CellType.NumberCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType1 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType2 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType3 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType4 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType5 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType6 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType7 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType8 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType9 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType10 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType11 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType12 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType13 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType14 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType15 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType16 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType17 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType18 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType19 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType20 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType21 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType22 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType23 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType24 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType25 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType26 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType27 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType28 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType29 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType30 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType31 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType32 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType33 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType34 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType35 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType36 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType37 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType38 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType39 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType40 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType41 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType42 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType43 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType44 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType45 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType46 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType47 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType48 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType49 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType50 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType51 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType52 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType53 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType54 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType55 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType56 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType57 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType58 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType59 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType60 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType61 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType62 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType63 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType64 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType65 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType66 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType67 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType68 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType69 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType70 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType71 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType72 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType73 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType74 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType75 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType76 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType77 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType78 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType79 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType80 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType81 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType82 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType83 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType84 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType85 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType86 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType87 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType88 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType89 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType90 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType91 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType92 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType93 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType94 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType95 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType96 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType97 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType98 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType99 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType100 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType101 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType102 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType103 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType104 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType105 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType106 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType107 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType108 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType109 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType110 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType111 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType112 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType113 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType114 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType115 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType116 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType117 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType118 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType119 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType120 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType121 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType122 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType123 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType124 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType125 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType126 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType127 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType128 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType129 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType130 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType131 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType132 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType133 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType134 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType135 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType136 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType137 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType138 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType139 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType140 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType141 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType142 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType143 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType144 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType145 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType146 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType147 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType148 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType149 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType150 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType151 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType152 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType153 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType154 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType155 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType156 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType157 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType158 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType159 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType160 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType161 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType162 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType163 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType164 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType165 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType166 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType167 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType168 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType169 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType170 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType171 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType172 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType173 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType174 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType175 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType176 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType177 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType178 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType179 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType180 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType181 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType182 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType183 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType184 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType185 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType186 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType187 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType188 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType189 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType190 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType191 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType192 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType193 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType194 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType195 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType196 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType197 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType198 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType199 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType200 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType201 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType202 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType203 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType204 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType205 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType206 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType207 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType208 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType209 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType210 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType211 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType212 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType213 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType214 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType215 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType216 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType217 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType218 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType219 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType220 = new FarPoint.Win.Spread.CellType.TextCellType();
-            FarPoint.Win.Spread.CellType.TextCellType textCellType221 = new FarPoint.Win.Spread.CellType.TextCellType();
-            this.tabControl1 = new System.Windows.Forms.TabControl();
-            this.tp_Serial = new System.Windows.Forms.TabPage();
-            this.fp_Serial = new FarPoint.Win.Spread.FpSpread();
-            this.fp_Serial_Sheet1 = new FarPoint.Win.Spread.SheetView();
-            this.tp_Name = new System.Windows.Forms.TabPage();
-            this.fp_Name = new FarPoint.Win.Spread.FpSpread();
-            this.fp_Name_Sheet1 = new FarPoint.Win.Spread.SheetView();
-            this.btn_Download = new System.Windows.Forms.Button();
-            this.btn_Upload = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
-            this.tabControl1.SuspendLayout();
-            this.tp_Serial.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.fp_Serial)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.fp_Serial_Sheet1)).BeginInit();
-            this.tp_Name.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.fp_Name)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.fp_Name_Sheet1)).BeginInit();
-            this.SuspendLayout();
-            // 
-            // tabControl1
-            // 
-            this.tabControl1.Controls.Add(this.tp_Serial);
-            this.tabControl1.Controls.Add(this.tp_Name);
-            this.tabControl1.Location = new System.Drawing.Point(32, 27);
-            this.tabControl1.Name = "tabControl1";
-            this.tabControl1.SelectedIndex = 0;
-            this.tabControl1.Size = new System.Drawing.Size(956, 480);
-            this.tabControl1.TabIndex = 7;
-            this.tabControl1.SelectedIndexChanged += new System.EventHandler(this.tabControl1_SelectedIndexChanged);
-            // 
-            // tp_Serial
-            // 
-            this.tp_Serial.Controls.Add(this.fp_Serial);
-            this.tp_Serial.Location = new System.Drawing.Point(4, 22);
-            this.tp_Serial.Name = "tp_Serial";
-            this.tp_Serial.Padding = new System.Windows.Forms.Padding(3);
-            this.tp_Serial.Size = new System.Drawing.Size(948, 454);
-            this.tp_Serial.TabIndex = 0;
-            this.tp_Serial.Text = "参数设置";
-            this.tp_Serial.UseVisualStyleBackColor = true;
-            // 
-            // fp_Serial
-            // 
-            this.fp_Serial.AccessibleDescription = "fp_Serial, Sheet1, Row 0, Column 0, ";
-            this.fp_Serial.HorizontalScrollBarPolicy = FarPoint.Win.Spread.ScrollBarPolicy.Never;
-            this.fp_Serial.Location = new System.Drawing.Point(22, 18);
-            this.fp_Serial.Name = "fp_Serial";
-            this.fp_Serial.Sheets.AddRange(new FarPoint.Win.Spread.SheetView[] {
-            this.fp_Serial_Sheet1});
-            this.fp_Serial.Size = new System.Drawing.Size(570, 420);
-            this.fp_Serial.TabIndex = 1;
-            this.fp_Serial_Sheet1.Reset();
-            this.fp_Serial_Sheet1.SheetName = "Sheet1";
-            this.fp_Serial_Sheet1.ReferenceStyle = FarPoint.Win.Spread.Model.ReferenceStyle.R1C1;
-            this.fp_Serial_Sheet1.ColumnCount = 2;
-            this.fp_Serial_Sheet1.RowCount = 21;
-            comboBoxCellType15.ButtonAlign = FarPoint.Win.ButtonAlign.Right;
-            comboBoxCellType15.EditorValue = FarPoint.Win.Spread.CellType.EditorValue.String;
-            comboBoxCellType15.Items = new string[] {
-        "0：1200bps ",
-        "1：2400bps",
-        "2：4800bps ",
-        "3：9600bps",
-        "4：19200bps"};
-            this.fp_Serial_Sheet1.Cells.Get(0, 0).CellType = comboBoxCellType15;
-            this.fp_Serial_Sheet1.Cells.Get(0, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(0, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            comboBoxCellType16.ButtonAlign = FarPoint.Win.ButtonAlign.Right;
-            comboBoxCellType16.EditorValue = FarPoint.Win.Spread.CellType.EditorValue.String;
-            comboBoxCellType16.Items = new string[] {
-        "0：N,8,1 ",
-        "1：E,8,1",
-        "2：O,8,1 ",
-        "3：N,8,2"};
-            this.fp_Serial_Sheet1.Cells.Get(0, 1).CellType = comboBoxCellType16;
-            this.fp_Serial_Sheet1.Cells.Get(0, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(0, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            comboBoxCellType17.ButtonAlign = FarPoint.Win.ButtonAlign.Right;
-            comboBoxCellType17.EditorValue = FarPoint.Win.Spread.CellType.EditorValue.String;
-            comboBoxCellType17.Items = new string[] {
-        "0：1200bps ",
-        "1：2400bps",
-        "2：4800bps ",
-        "3：9600bps",
-        "4：19200bps"};
-            this.fp_Serial_Sheet1.Cells.Get(1, 0).CellType = comboBoxCellType17;
-            this.fp_Serial_Sheet1.Cells.Get(1, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(1, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            comboBoxCellType18.ButtonAlign = FarPoint.Win.ButtonAlign.Right;
-            comboBoxCellType18.EditorValue = FarPoint.Win.Spread.CellType.EditorValue.String;
-            comboBoxCellType18.Items = new string[] {
-        "0：N,8,1 ",
-        "1：E,8,1",
-        "2：O,8,1 ",
-        "3：N,8,2"};
-            this.fp_Serial_Sheet1.Cells.Get(1, 1).CellType = comboBoxCellType18;
-            this.fp_Serial_Sheet1.Cells.Get(1, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(1, 1).Locked = true;
-            this.fp_Serial_Sheet1.Cells.Get(1, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            comboBoxCellType19.ButtonAlign = FarPoint.Win.ButtonAlign.Right;
-            comboBoxCellType19.EditorValue = FarPoint.Win.Spread.CellType.EditorValue.String;
-            comboBoxCellType19.Items = new string[] {
-        "0：1200bps ",
-        "1：2400bps",
-        "2：4800bps ",
-        "3：9600bps",
-        "4：19200bps"};
-            this.fp_Serial_Sheet1.Cells.Get(2, 0).CellType = comboBoxCellType19;
-            this.fp_Serial_Sheet1.Cells.Get(2, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(2, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            comboBoxCellType20.ButtonAlign = FarPoint.Win.ButtonAlign.Right;
-            comboBoxCellType20.EditorValue = FarPoint.Win.Spread.CellType.EditorValue.String;
-            comboBoxCellType20.Items = new string[] {
-        "0：N,8,1 ",
-        "1：E,8,1",
-        "2：O,8,1 ",
-        "3：N,8,2"};
-            this.fp_Serial_Sheet1.Cells.Get(2, 1).CellType = comboBoxCellType20;
-            this.fp_Serial_Sheet1.Cells.Get(2, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(2, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType1.DecimalPlaces = 0;
-            numberCellType1.MaximumValue = 247;
-            numberCellType1.MinimumValue = 1;
-            numberCellType1.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(3, 0).CellType = numberCellType1;
-            this.fp_Serial_Sheet1.Cells.Get(3, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(3, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(3, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Serial_Sheet1.Cells.Get(3, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(3, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType2.DecimalPlaces = 0;
-            numberCellType2.MaximumValue = 32;
-            numberCellType2.MinimumValue = 0;
-            numberCellType2.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(4, 0).CellType = numberCellType2;
-            this.fp_Serial_Sheet1.Cells.Get(4, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(4, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(4, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Serial_Sheet1.Cells.Get(4, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(4, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType3.DecimalPlaces = 0;
-            numberCellType3.MaximumValue = 247;
-            numberCellType3.MinimumValue = 1;
-            numberCellType3.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(5, 0).CellType = numberCellType3;
-            this.fp_Serial_Sheet1.Cells.Get(5, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(5, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(5, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType4.DecimalPlaces = 0;
-            numberCellType4.MaximumValue = 247;
-            numberCellType4.MinimumValue = 1;
-            numberCellType4.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(5, 1).CellType = numberCellType4;
-            this.fp_Serial_Sheet1.Cells.Get(5, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(5, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType5.DecimalPlaces = 0;
-            numberCellType5.MaximumValue = 247;
-            numberCellType5.MinimumValue = 1;
-            numberCellType5.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(6, 0).CellType = numberCellType5;
-            this.fp_Serial_Sheet1.Cells.Get(6, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(6, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(6, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType6.DecimalPlaces = 0;
-            numberCellType6.MaximumValue = 247;
-            numberCellType6.MinimumValue = 1;
-            numberCellType6.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(6, 1).CellType = numberCellType6;
-            this.fp_Serial_Sheet1.Cells.Get(6, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(6, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType7.DecimalPlaces = 0;
-            numberCellType7.MaximumValue = 247;
-            numberCellType7.MinimumValue = 1;
-            numberCellType7.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(7, 0).CellType = numberCellType7;
-            this.fp_Serial_Sheet1.Cells.Get(7, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(7, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(7, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType8.DecimalPlaces = 0;
-            numberCellType8.MaximumValue = 247;
-            numberCellType8.MinimumValue = 1;
-            numberCellType8.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(7, 1).CellType = numberCellType8;
-            this.fp_Serial_Sheet1.Cells.Get(7, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(7, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType9.DecimalPlaces = 0;
-            numberCellType9.MaximumValue = 247;
-            numberCellType9.MinimumValue = 1;
-            numberCellType9.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(8, 0).CellType = numberCellType9;
-            this.fp_Serial_Sheet1.Cells.Get(8, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(8, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(8, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType10.DecimalPlaces = 0;
-            numberCellType10.MaximumValue = 247;
-            numberCellType10.MinimumValue = 1;
-            numberCellType10.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(8, 1).CellType = numberCellType10;
-            this.fp_Serial_Sheet1.Cells.Get(8, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(8, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType11.DecimalPlaces = 0;
-            numberCellType11.MaximumValue = 247;
-            numberCellType11.MinimumValue = 1;
-            numberCellType11.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(9, 0).CellType = numberCellType11;
-            this.fp_Serial_Sheet1.Cells.Get(9, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(9, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(9, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType12.DecimalPlaces = 0;
-            numberCellType12.MaximumValue = 247;
-            numberCellType12.MinimumValue = 1;
-            numberCellType12.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(9, 1).CellType = numberCellType12;
-            this.fp_Serial_Sheet1.Cells.Get(9, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(9, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType13.DecimalPlaces = 0;
-            numberCellType13.MaximumValue = 247;
-            numberCellType13.MinimumValue = 1;
-            numberCellType13.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(10, 0).CellType = numberCellType13;
-            this.fp_Serial_Sheet1.Cells.Get(10, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(10, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(10, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType14.DecimalPlaces = 0;
-            numberCellType14.MaximumValue = 247;
-            numberCellType14.MinimumValue = 1;
-            numberCellType14.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(10, 1).CellType = numberCellType14;
-            this.fp_Serial_Sheet1.Cells.Get(10, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(10, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType15.DecimalPlaces = 0;
-            numberCellType15.MaximumValue = 247;
-            numberCellType15.MinimumValue = 1;
-            numberCellType15.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(11, 0).CellType = numberCellType15;
-            this.fp_Serial_Sheet1.Cells.Get(11, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(11, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(11, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType16.DecimalPlaces = 0;
-            numberCellType16.MaximumValue = 247;
-            numberCellType16.MinimumValue = 1;
-            numberCellType16.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(11, 1).CellType = numberCellType16;
-            this.fp_Serial_Sheet1.Cells.Get(11, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(11, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType17.DecimalPlaces = 0;
-            numberCellType17.MaximumValue = 247;
-            numberCellType17.MinimumValue = 1;
-            numberCellType17.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(12, 0).CellType = numberCellType17;
-            this.fp_Serial_Sheet1.Cells.Get(12, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(12, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(12, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType18.DecimalPlaces = 0;
-            numberCellType18.MaximumValue = 247;
-            numberCellType18.MinimumValue = 1;
-            numberCellType18.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(12, 1).CellType = numberCellType18;
-            this.fp_Serial_Sheet1.Cells.Get(12, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(12, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType19.DecimalPlaces = 0;
-            numberCellType19.MaximumValue = 247;
-            numberCellType19.MinimumValue = 1;
-            numberCellType19.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(13, 0).CellType = numberCellType19;
-            this.fp_Serial_Sheet1.Cells.Get(13, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(13, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(13, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType20.DecimalPlaces = 0;
-            numberCellType20.MaximumValue = 247;
-            numberCellType20.MinimumValue = 1;
-            numberCellType20.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(13, 1).CellType = numberCellType20;
-            this.fp_Serial_Sheet1.Cells.Get(13, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(13, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType21.DecimalPlaces = 0;
-            numberCellType21.MaximumValue = 247;
-            numberCellType21.MinimumValue = 1;
-            numberCellType21.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(14, 0).CellType = numberCellType21;
-            this.fp_Serial_Sheet1.Cells.Get(14, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(14, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(14, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType22.DecimalPlaces = 0;
-            numberCellType22.MaximumValue = 247;
-            numberCellType22.MinimumValue = 1;
-            numberCellType22.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(14, 1).CellType = numberCellType22;
-            this.fp_Serial_Sheet1.Cells.Get(14, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(14, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType23.DecimalPlaces = 0;
-            numberCellType23.MaximumValue = 247;
-            numberCellType23.MinimumValue = 1;
-            numberCellType23.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(15, 0).CellType = numberCellType23;
-            this.fp_Serial_Sheet1.Cells.Get(15, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(15, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(15, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType24.DecimalPlaces = 0;
-            numberCellType24.MaximumValue = 247;
-            numberCellType24.MinimumValue = 1;
-            numberCellType24.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(15, 1).CellType = numberCellType24;
-            this.fp_Serial_Sheet1.Cells.Get(15, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(15, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType25.DecimalPlaces = 0;
-            numberCellType25.MaximumValue = 247;
-            numberCellType25.MinimumValue = 1;
-            numberCellType25.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(16, 0).CellType = numberCellType25;
-            this.fp_Serial_Sheet1.Cells.Get(16, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(16, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(16, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType26.DecimalPlaces = 0;
-            numberCellType26.MaximumValue = 247;
-            numberCellType26.MinimumValue = 1;
-            numberCellType26.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(16, 1).CellType = numberCellType26;
-            this.fp_Serial_Sheet1.Cells.Get(16, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(16, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType27.DecimalPlaces = 0;
-            numberCellType27.MaximumValue = 247;
-            numberCellType27.MinimumValue = 1;
-            numberCellType27.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(17, 0).CellType = numberCellType27;
-            this.fp_Serial_Sheet1.Cells.Get(17, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(17, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(17, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType28.DecimalPlaces = 0;
-            numberCellType28.MaximumValue = 247;
-            numberCellType28.MinimumValue = 1;
-            numberCellType28.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(17, 1).CellType = numberCellType28;
-            this.fp_Serial_Sheet1.Cells.Get(17, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(17, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType29.DecimalPlaces = 0;
-            numberCellType29.MaximumValue = 247;
-            numberCellType29.MinimumValue = 1;
-            numberCellType29.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(18, 0).CellType = numberCellType29;
-            this.fp_Serial_Sheet1.Cells.Get(18, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(18, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(18, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType30.DecimalPlaces = 0;
-            numberCellType30.MaximumValue = 247;
-            numberCellType30.MinimumValue = 1;
-            numberCellType30.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(18, 1).CellType = numberCellType30;
-            this.fp_Serial_Sheet1.Cells.Get(18, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(18, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType31.DecimalPlaces = 0;
-            numberCellType31.MaximumValue = 247;
-            numberCellType31.MinimumValue = 1;
-            numberCellType31.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(19, 0).CellType = numberCellType31;
-            this.fp_Serial_Sheet1.Cells.Get(19, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(19, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(19, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType32.DecimalPlaces = 0;
-            numberCellType32.MaximumValue = 247;
-            numberCellType32.MinimumValue = 1;
-            numberCellType32.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(19, 1).CellType = numberCellType32;
-            this.fp_Serial_Sheet1.Cells.Get(19, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(19, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType33.DecimalPlaces = 0;
-            numberCellType33.MaximumValue = 247;
-            numberCellType33.MinimumValue = 1;
-            numberCellType33.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(20, 0).CellType = numberCellType33;
-            this.fp_Serial_Sheet1.Cells.Get(20, 0).ColumnSpan = 2;
-            this.fp_Serial_Sheet1.Cells.Get(20, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(20, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            numberCellType34.DecimalPlaces = 0;
-            numberCellType34.MaximumValue = 247;
-            numberCellType34.MinimumValue = 1;
-            numberCellType34.SpinButton = true;
-            this.fp_Serial_Sheet1.Cells.Get(20, 1).CellType = numberCellType34;
-            this.fp_Serial_Sheet1.Cells.Get(20, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.Cells.Get(20, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Serial_Sheet1.ColumnHeader.Cells.Get(0, 0).Value = "波特率";
-            this.fp_Serial_Sheet1.ColumnHeader.Cells.Get(0, 1).Value = "校验格式";
-            this.fp_Serial_Sheet1.Columns.Get(0).Label = "波特率";
-            this.fp_Serial_Sheet1.Columns.Get(0).Width = 109F;
-            this.fp_Serial_Sheet1.Columns.Get(1).Label = "校验格式";
-            this.fp_Serial_Sheet1.Columns.Get(1).Width = 109F;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(0, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(0, 0).Value = "与测量模块通信配置";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(0, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(1, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(1, 0).Value = "与显示模块通信配置";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(2, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(2, 0).Value = "对外通信配置";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(3, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(3, 0).Value = "C1模块地址（1-247）";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(4, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(4, 0).Value = "测量模块个数";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(5, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(5, 0).Value = "第1个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(6, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(6, 0).Value = "第2个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(7, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(7, 0).Value = "第3个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(8, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(8, 0).Value = "第4个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(9, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(9, 0).Value = "第5个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(10, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(10, 0).Value = "第6个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(11, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(11, 0).Value = "第7个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(12, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(12, 0).Value = "第8个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(13, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(13, 0).Value = "第9个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(14, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(14, 0).Value = "第10个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(15, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(15, 0).Value = "第11个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(16, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(16, 0).Value = "第12个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(17, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(17, 0).Value = "第13个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(18, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(18, 0).Value = "第14个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(19, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(19, 0).Value = "第15个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(20, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Serial_Sheet1.RowHeader.Cells.Get(20, 0).Value = "第16个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.RowHeader.Columns.Default.Resizable = false;
-            this.fp_Serial_Sheet1.RowHeader.Columns.Get(0).Width = 331F;
-            this.fp_Serial_Sheet1.Rows.Get(0).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(0).Label = "与测量模块通信配置";
-            this.fp_Serial_Sheet1.Rows.Get(1).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(1).Label = "与显示模块通信配置";
-            this.fp_Serial_Sheet1.Rows.Get(2).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(2).Label = "对外通信配置";
-            this.fp_Serial_Sheet1.Rows.Get(3).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(3).Label = "C1模块地址（1-247）";
-            this.fp_Serial_Sheet1.Rows.Get(4).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(4).Label = "测量模块个数";
-            this.fp_Serial_Sheet1.Rows.Get(5).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(5).Label = "第1个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(6).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(6).Label = "第2个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(7).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(7).Label = "第3个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(8).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(8).Label = "第4个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(9).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(9).Label = "第5个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(10).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(10).Label = "第6个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(11).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(11).Label = "第7个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(12).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(12).Label = "第8个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(13).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(13).Label = "第9个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(14).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(14).Label = "第10个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(15).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(15).Label = "第11个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(16).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(16).Label = "第12个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(17).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(17).Label = "第13个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(18).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(18).Label = "第14个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(19).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(19).Label = "第15个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.Rows.Get(20).Height = 22F;
-            this.fp_Serial_Sheet1.Rows.Get(20).Label = "第16个测量模块地址（1-247)";
-            this.fp_Serial_Sheet1.ReferenceStyle = FarPoint.Win.Spread.Model.ReferenceStyle.A1;
-            // 
-            // tp_Name
-            // 
-            this.tp_Name.Controls.Add(this.fp_Name);
-            this.tp_Name.Location = new System.Drawing.Point(4, 22);
-            this.tp_Name.Name = "tp_Name";
-            this.tp_Name.Padding = new System.Windows.Forms.Padding(3);
-            this.tp_Name.Size = new System.Drawing.Size(948, 454);
-            this.tp_Name.TabIndex = 1;
-            this.tp_Name.Tag = "c";
-            this.tp_Name.Text = "测量模块Name";
-            this.tp_Name.UseVisualStyleBackColor = true;
-            // 
-            // fp_Name
-            // 
-            this.fp_Name.AccessibleDescription = "fp_Name, Sheet1, Row 0, Column 0, ";
-            this.fp_Name.HorizontalScrollBarPolicy = FarPoint.Win.Spread.ScrollBarPolicy.AsNeeded;
-            this.fp_Name.Location = new System.Drawing.Point(20, 19);
-            this.fp_Name.Name = "fp_Name";
-            this.fp_Name.Sheets.AddRange(new FarPoint.Win.Spread.SheetView[] {
-            this.fp_Name_Sheet1});
-            this.fp_Name.Size = new System.Drawing.Size(863, 393);
-            this.fp_Name.TabIndex = 3;
-            this.fp_Name.VerticalScrollBarPolicy = FarPoint.Win.Spread.ScrollBarPolicy.AsNeeded;
-            // 
-            // fp_Name_Sheet1
-            // 
-            this.fp_Name_Sheet1.Reset();
-            this.fp_Name_Sheet1.SheetName = "Sheet1";
-            this.fp_Name_Sheet1.ReferenceStyle = FarPoint.Win.Spread.Model.ReferenceStyle.R1C1;
-            this.fp_Name_Sheet1.ColumnCount = 13;
-            this.fp_Name_Sheet1.RowCount = 16;
-            textCellType1.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(0, 0).CellType = textCellType1;
-            this.fp_Name_Sheet1.Cells.Get(0, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(0, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType2.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(0, 1).CellType = textCellType2;
-            this.fp_Name_Sheet1.Cells.Get(0, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(0, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType3.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(0, 2).CellType = textCellType3;
-            this.fp_Name_Sheet1.Cells.Get(0, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(0, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType4.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(0, 3).CellType = textCellType4;
-            this.fp_Name_Sheet1.Cells.Get(0, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(0, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType5.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(0, 4).CellType = textCellType5;
-            this.fp_Name_Sheet1.Cells.Get(0, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(0, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType6.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(0, 5).CellType = textCellType6;
-            this.fp_Name_Sheet1.Cells.Get(0, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(0, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType7.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(0, 6).CellType = textCellType7;
-            this.fp_Name_Sheet1.Cells.Get(0, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(0, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType8.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(0, 7).CellType = textCellType8;
-            this.fp_Name_Sheet1.Cells.Get(0, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(0, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType9.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(0, 8).CellType = textCellType9;
-            this.fp_Name_Sheet1.Cells.Get(0, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(0, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType10.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(0, 9).CellType = textCellType10;
-            this.fp_Name_Sheet1.Cells.Get(0, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(0, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType11.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(0, 10).CellType = textCellType11;
-            this.fp_Name_Sheet1.Cells.Get(0, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(0, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType12.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(0, 11).CellType = textCellType12;
-            this.fp_Name_Sheet1.Cells.Get(0, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(0, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType13.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(0, 12).CellType = textCellType13;
-            this.fp_Name_Sheet1.Cells.Get(0, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(0, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType14.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(1, 0).CellType = textCellType14;
-            this.fp_Name_Sheet1.Cells.Get(1, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(1, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType15.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(1, 1).CellType = textCellType15;
-            this.fp_Name_Sheet1.Cells.Get(1, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(1, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType16.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(1, 2).CellType = textCellType16;
-            this.fp_Name_Sheet1.Cells.Get(1, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(1, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType17.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(1, 3).CellType = textCellType17;
-            this.fp_Name_Sheet1.Cells.Get(1, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(1, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType18.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(1, 4).CellType = textCellType18;
-            this.fp_Name_Sheet1.Cells.Get(1, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(1, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType19.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(1, 5).CellType = textCellType19;
-            this.fp_Name_Sheet1.Cells.Get(1, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(1, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType20.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(1, 6).CellType = textCellType20;
-            this.fp_Name_Sheet1.Cells.Get(1, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(1, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType21.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(1, 7).CellType = textCellType21;
-            this.fp_Name_Sheet1.Cells.Get(1, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(1, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType22.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(1, 8).CellType = textCellType22;
-            this.fp_Name_Sheet1.Cells.Get(1, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(1, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType23.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(1, 9).CellType = textCellType23;
-            this.fp_Name_Sheet1.Cells.Get(1, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(1, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType24.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(1, 10).CellType = textCellType24;
-            this.fp_Name_Sheet1.Cells.Get(1, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(1, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType25.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(1, 11).CellType = textCellType25;
-            this.fp_Name_Sheet1.Cells.Get(1, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(1, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType26.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(1, 12).CellType = textCellType26;
-            this.fp_Name_Sheet1.Cells.Get(1, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(1, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType27.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(2, 0).CellType = textCellType27;
-            this.fp_Name_Sheet1.Cells.Get(2, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(2, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType28.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(2, 1).CellType = textCellType28;
-            this.fp_Name_Sheet1.Cells.Get(2, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(2, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType29.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(2, 2).CellType = textCellType29;
-            this.fp_Name_Sheet1.Cells.Get(2, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(2, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType30.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(2, 3).CellType = textCellType30;
-            this.fp_Name_Sheet1.Cells.Get(2, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(2, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType31.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(2, 4).CellType = textCellType31;
-            this.fp_Name_Sheet1.Cells.Get(2, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(2, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType32.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(2, 5).CellType = textCellType32;
-            this.fp_Name_Sheet1.Cells.Get(2, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(2, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType33.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(2, 6).CellType = textCellType33;
-            this.fp_Name_Sheet1.Cells.Get(2, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(2, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType34.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(2, 7).CellType = textCellType34;
-            this.fp_Name_Sheet1.Cells.Get(2, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(2, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType35.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(2, 8).CellType = textCellType35;
-            this.fp_Name_Sheet1.Cells.Get(2, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(2, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType36.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(2, 9).CellType = textCellType36;
-            this.fp_Name_Sheet1.Cells.Get(2, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(2, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType37.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(2, 10).CellType = textCellType37;
-            this.fp_Name_Sheet1.Cells.Get(2, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(2, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType38.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(2, 11).CellType = textCellType38;
-            this.fp_Name_Sheet1.Cells.Get(2, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(2, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType39.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(2, 12).CellType = textCellType39;
-            this.fp_Name_Sheet1.Cells.Get(2, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(2, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType40.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(3, 0).CellType = textCellType40;
-            this.fp_Name_Sheet1.Cells.Get(3, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(3, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType41.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(3, 1).CellType = textCellType41;
-            this.fp_Name_Sheet1.Cells.Get(3, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(3, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType42.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(3, 2).CellType = textCellType42;
-            this.fp_Name_Sheet1.Cells.Get(3, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(3, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType43.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(3, 3).CellType = textCellType43;
-            this.fp_Name_Sheet1.Cells.Get(3, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(3, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType44.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(3, 4).CellType = textCellType44;
-            this.fp_Name_Sheet1.Cells.Get(3, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(3, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType45.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(3, 5).CellType = textCellType45;
-            this.fp_Name_Sheet1.Cells.Get(3, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(3, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType46.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(3, 6).CellType = textCellType46;
-            this.fp_Name_Sheet1.Cells.Get(3, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(3, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType47.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(3, 7).CellType = textCellType47;
-            this.fp_Name_Sheet1.Cells.Get(3, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(3, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType48.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(3, 8).CellType = textCellType48;
-            this.fp_Name_Sheet1.Cells.Get(3, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(3, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType49.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(3, 9).CellType = textCellType49;
-            this.fp_Name_Sheet1.Cells.Get(3, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(3, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType50.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(3, 10).CellType = textCellType50;
-            this.fp_Name_Sheet1.Cells.Get(3, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(3, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType51.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(3, 11).CellType = textCellType51;
-            this.fp_Name_Sheet1.Cells.Get(3, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(3, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType52.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(3, 12).CellType = textCellType52;
-            this.fp_Name_Sheet1.Cells.Get(3, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(3, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType53.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(4, 0).CellType = textCellType53;
-            this.fp_Name_Sheet1.Cells.Get(4, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(4, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType54.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(4, 1).CellType = textCellType54;
-            this.fp_Name_Sheet1.Cells.Get(4, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(4, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType55.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(4, 2).CellType = textCellType55;
-            this.fp_Name_Sheet1.Cells.Get(4, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(4, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType56.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(4, 3).CellType = textCellType56;
-            this.fp_Name_Sheet1.Cells.Get(4, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(4, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType57.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(4, 4).CellType = textCellType57;
-            this.fp_Name_Sheet1.Cells.Get(4, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(4, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType58.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(4, 5).CellType = textCellType58;
-            this.fp_Name_Sheet1.Cells.Get(4, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(4, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType59.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(4, 6).CellType = textCellType59;
-            this.fp_Name_Sheet1.Cells.Get(4, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(4, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType60.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(4, 7).CellType = textCellType60;
-            this.fp_Name_Sheet1.Cells.Get(4, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(4, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType61.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(4, 8).CellType = textCellType61;
-            this.fp_Name_Sheet1.Cells.Get(4, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(4, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType62.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(4, 9).CellType = textCellType62;
-            this.fp_Name_Sheet1.Cells.Get(4, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(4, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType63.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(4, 10).CellType = textCellType63;
-            this.fp_Name_Sheet1.Cells.Get(4, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(4, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType64.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(4, 11).CellType = textCellType64;
-            this.fp_Name_Sheet1.Cells.Get(4, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(4, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType65.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(4, 12).CellType = textCellType65;
-            this.fp_Name_Sheet1.Cells.Get(4, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(4, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType66.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(5, 0).CellType = textCellType66;
-            this.fp_Name_Sheet1.Cells.Get(5, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(5, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType67.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(5, 1).CellType = textCellType67;
-            this.fp_Name_Sheet1.Cells.Get(5, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(5, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType68.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(5, 2).CellType = textCellType68;
-            this.fp_Name_Sheet1.Cells.Get(5, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(5, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType69.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(5, 3).CellType = textCellType69;
-            this.fp_Name_Sheet1.Cells.Get(5, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(5, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType70.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(5, 4).CellType = textCellType70;
-            this.fp_Name_Sheet1.Cells.Get(5, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(5, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType71.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(5, 5).CellType = textCellType71;
-            this.fp_Name_Sheet1.Cells.Get(5, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(5, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType72.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(5, 6).CellType = textCellType72;
-            this.fp_Name_Sheet1.Cells.Get(5, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(5, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType73.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(5, 7).CellType = textCellType73;
-            this.fp_Name_Sheet1.Cells.Get(5, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(5, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType74.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(5, 8).CellType = textCellType74;
-            this.fp_Name_Sheet1.Cells.Get(5, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(5, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType75.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(5, 9).CellType = textCellType75;
-            this.fp_Name_Sheet1.Cells.Get(5, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(5, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType76.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(5, 10).CellType = textCellType76;
-            this.fp_Name_Sheet1.Cells.Get(5, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(5, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType77.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(5, 11).CellType = textCellType77;
-            this.fp_Name_Sheet1.Cells.Get(5, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(5, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType78.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(5, 12).CellType = textCellType78;
-            this.fp_Name_Sheet1.Cells.Get(5, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(5, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType79.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(6, 0).CellType = textCellType79;
-            this.fp_Name_Sheet1.Cells.Get(6, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(6, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType80.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(6, 1).CellType = textCellType80;
-            this.fp_Name_Sheet1.Cells.Get(6, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(6, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType81.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(6, 2).CellType = textCellType81;
-            this.fp_Name_Sheet1.Cells.Get(6, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(6, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType82.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(6, 3).CellType = textCellType82;
-            this.fp_Name_Sheet1.Cells.Get(6, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(6, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType83.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(6, 4).CellType = textCellType83;
-            this.fp_Name_Sheet1.Cells.Get(6, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(6, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType84.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(6, 5).CellType = textCellType84;
-            this.fp_Name_Sheet1.Cells.Get(6, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(6, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType85.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(6, 6).CellType = textCellType85;
-            this.fp_Name_Sheet1.Cells.Get(6, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(6, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType86.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(6, 7).CellType = textCellType86;
-            this.fp_Name_Sheet1.Cells.Get(6, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(6, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType87.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(6, 8).CellType = textCellType87;
-            this.fp_Name_Sheet1.Cells.Get(6, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(6, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType88.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(6, 9).CellType = textCellType88;
-            this.fp_Name_Sheet1.Cells.Get(6, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(6, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType89.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(6, 10).CellType = textCellType89;
-            this.fp_Name_Sheet1.Cells.Get(6, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(6, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType90.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(6, 11).CellType = textCellType90;
-            this.fp_Name_Sheet1.Cells.Get(6, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(6, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType91.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(6, 12).CellType = textCellType91;
-            this.fp_Name_Sheet1.Cells.Get(6, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(6, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType92.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(7, 0).CellType = textCellType92;
-            this.fp_Name_Sheet1.Cells.Get(7, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(7, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType93.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(7, 1).CellType = textCellType93;
-            this.fp_Name_Sheet1.Cells.Get(7, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(7, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType94.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(7, 2).CellType = textCellType94;
-            this.fp_Name_Sheet1.Cells.Get(7, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(7, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType95.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(7, 3).CellType = textCellType95;
-            this.fp_Name_Sheet1.Cells.Get(7, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(7, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType96.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(7, 4).CellType = textCellType96;
-            this.fp_Name_Sheet1.Cells.Get(7, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(7, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType97.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(7, 5).CellType = textCellType97;
-            this.fp_Name_Sheet1.Cells.Get(7, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(7, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType98.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(7, 6).CellType = textCellType98;
-            this.fp_Name_Sheet1.Cells.Get(7, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(7, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType99.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(7, 7).CellType = textCellType99;
-            this.fp_Name_Sheet1.Cells.Get(7, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(7, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType100.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(7, 8).CellType = textCellType100;
-            this.fp_Name_Sheet1.Cells.Get(7, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(7, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType101.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(7, 9).CellType = textCellType101;
-            this.fp_Name_Sheet1.Cells.Get(7, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(7, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType102.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(7, 10).CellType = textCellType102;
-            this.fp_Name_Sheet1.Cells.Get(7, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(7, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType103.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(7, 11).CellType = textCellType103;
-            this.fp_Name_Sheet1.Cells.Get(7, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(7, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType104.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(7, 12).CellType = textCellType104;
-            this.fp_Name_Sheet1.Cells.Get(7, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(7, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType105.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(8, 0).CellType = textCellType105;
-            this.fp_Name_Sheet1.Cells.Get(8, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(8, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType106.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(8, 1).CellType = textCellType106;
-            this.fp_Name_Sheet1.Cells.Get(8, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(8, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType107.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(8, 2).CellType = textCellType107;
-            this.fp_Name_Sheet1.Cells.Get(8, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(8, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType108.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(8, 3).CellType = textCellType108;
-            this.fp_Name_Sheet1.Cells.Get(8, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(8, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType109.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(8, 4).CellType = textCellType109;
-            this.fp_Name_Sheet1.Cells.Get(8, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(8, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType110.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(8, 5).CellType = textCellType110;
-            this.fp_Name_Sheet1.Cells.Get(8, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(8, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType111.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(8, 6).CellType = textCellType111;
-            this.fp_Name_Sheet1.Cells.Get(8, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(8, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType112.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(8, 7).CellType = textCellType112;
-            this.fp_Name_Sheet1.Cells.Get(8, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(8, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType113.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(8, 8).CellType = textCellType113;
-            this.fp_Name_Sheet1.Cells.Get(8, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(8, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType114.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(8, 9).CellType = textCellType114;
-            this.fp_Name_Sheet1.Cells.Get(8, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(8, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType115.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(8, 10).CellType = textCellType115;
-            this.fp_Name_Sheet1.Cells.Get(8, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(8, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType116.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(8, 11).CellType = textCellType116;
-            this.fp_Name_Sheet1.Cells.Get(8, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(8, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType117.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(8, 12).CellType = textCellType117;
-            this.fp_Name_Sheet1.Cells.Get(8, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(8, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType118.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(9, 0).CellType = textCellType118;
-            this.fp_Name_Sheet1.Cells.Get(9, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(9, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType119.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(9, 1).CellType = textCellType119;
-            this.fp_Name_Sheet1.Cells.Get(9, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(9, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType120.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(9, 2).CellType = textCellType120;
-            this.fp_Name_Sheet1.Cells.Get(9, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(9, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType121.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(9, 3).CellType = textCellType121;
-            this.fp_Name_Sheet1.Cells.Get(9, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(9, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType122.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(9, 4).CellType = textCellType122;
-            this.fp_Name_Sheet1.Cells.Get(9, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(9, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType123.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(9, 5).CellType = textCellType123;
-            this.fp_Name_Sheet1.Cells.Get(9, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(9, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType124.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(9, 6).CellType = textCellType124;
-            this.fp_Name_Sheet1.Cells.Get(9, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(9, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType125.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(9, 7).CellType = textCellType125;
-            this.fp_Name_Sheet1.Cells.Get(9, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(9, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType126.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(9, 8).CellType = textCellType126;
-            this.fp_Name_Sheet1.Cells.Get(9, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(9, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType127.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(9, 9).CellType = textCellType127;
-            this.fp_Name_Sheet1.Cells.Get(9, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(9, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType128.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(9, 10).CellType = textCellType128;
-            this.fp_Name_Sheet1.Cells.Get(9, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(9, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType129.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(9, 11).CellType = textCellType129;
-            this.fp_Name_Sheet1.Cells.Get(9, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(9, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType130.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(9, 12).CellType = textCellType130;
-            this.fp_Name_Sheet1.Cells.Get(9, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(9, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType131.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(10, 0).CellType = textCellType131;
-            this.fp_Name_Sheet1.Cells.Get(10, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(10, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType132.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(10, 1).CellType = textCellType132;
-            this.fp_Name_Sheet1.Cells.Get(10, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(10, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType133.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(10, 2).CellType = textCellType133;
-            this.fp_Name_Sheet1.Cells.Get(10, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(10, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType134.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(10, 3).CellType = textCellType134;
-            this.fp_Name_Sheet1.Cells.Get(10, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(10, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType135.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(10, 4).CellType = textCellType135;
-            this.fp_Name_Sheet1.Cells.Get(10, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(10, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType136.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(10, 5).CellType = textCellType136;
-            this.fp_Name_Sheet1.Cells.Get(10, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(10, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType137.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(10, 6).CellType = textCellType137;
-            this.fp_Name_Sheet1.Cells.Get(10, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(10, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType138.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(10, 7).CellType = textCellType138;
-            this.fp_Name_Sheet1.Cells.Get(10, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(10, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType139.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(10, 8).CellType = textCellType139;
-            this.fp_Name_Sheet1.Cells.Get(10, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(10, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType140.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(10, 9).CellType = textCellType140;
-            this.fp_Name_Sheet1.Cells.Get(10, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(10, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType141.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(10, 10).CellType = textCellType141;
-            this.fp_Name_Sheet1.Cells.Get(10, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(10, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType142.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(10, 11).CellType = textCellType142;
-            this.fp_Name_Sheet1.Cells.Get(10, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(10, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType143.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(10, 12).CellType = textCellType143;
-            this.fp_Name_Sheet1.Cells.Get(10, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(10, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType144.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(11, 0).CellType = textCellType144;
-            this.fp_Name_Sheet1.Cells.Get(11, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(11, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType145.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(11, 1).CellType = textCellType145;
-            this.fp_Name_Sheet1.Cells.Get(11, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(11, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType146.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(11, 2).CellType = textCellType146;
-            this.fp_Name_Sheet1.Cells.Get(11, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(11, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType147.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(11, 3).CellType = textCellType147;
-            this.fp_Name_Sheet1.Cells.Get(11, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(11, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType148.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(11, 4).CellType = textCellType148;
-            this.fp_Name_Sheet1.Cells.Get(11, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(11, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType149.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(11, 5).CellType = textCellType149;
-            this.fp_Name_Sheet1.Cells.Get(11, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(11, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType150.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(11, 6).CellType = textCellType150;
-            this.fp_Name_Sheet1.Cells.Get(11, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(11, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType151.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(11, 7).CellType = textCellType151;
-            this.fp_Name_Sheet1.Cells.Get(11, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(11, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType152.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(11, 8).CellType = textCellType152;
-            this.fp_Name_Sheet1.Cells.Get(11, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(11, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType153.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(11, 9).CellType = textCellType153;
-            this.fp_Name_Sheet1.Cells.Get(11, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(11, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType154.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(11, 10).CellType = textCellType154;
-            this.fp_Name_Sheet1.Cells.Get(11, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(11, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType155.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(11, 11).CellType = textCellType155;
-            this.fp_Name_Sheet1.Cells.Get(11, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(11, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType156.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(11, 12).CellType = textCellType156;
-            this.fp_Name_Sheet1.Cells.Get(11, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(11, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType157.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(12, 0).CellType = textCellType157;
-            this.fp_Name_Sheet1.Cells.Get(12, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(12, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType158.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(12, 1).CellType = textCellType158;
-            this.fp_Name_Sheet1.Cells.Get(12, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(12, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType159.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(12, 2).CellType = textCellType159;
-            this.fp_Name_Sheet1.Cells.Get(12, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(12, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType160.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(12, 3).CellType = textCellType160;
-            this.fp_Name_Sheet1.Cells.Get(12, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(12, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType161.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(12, 4).CellType = textCellType161;
-            this.fp_Name_Sheet1.Cells.Get(12, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(12, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType162.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(12, 5).CellType = textCellType162;
-            this.fp_Name_Sheet1.Cells.Get(12, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(12, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType163.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(12, 6).CellType = textCellType163;
-            this.fp_Name_Sheet1.Cells.Get(12, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(12, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType164.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(12, 7).CellType = textCellType164;
-            this.fp_Name_Sheet1.Cells.Get(12, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(12, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType165.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(12, 8).CellType = textCellType165;
-            this.fp_Name_Sheet1.Cells.Get(12, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(12, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType166.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(12, 9).CellType = textCellType166;
-            this.fp_Name_Sheet1.Cells.Get(12, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(12, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType167.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(12, 10).CellType = textCellType167;
-            this.fp_Name_Sheet1.Cells.Get(12, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(12, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType168.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(12, 11).CellType = textCellType168;
-            this.fp_Name_Sheet1.Cells.Get(12, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(12, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType169.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(12, 12).CellType = textCellType169;
-            this.fp_Name_Sheet1.Cells.Get(12, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(12, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType170.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(13, 0).CellType = textCellType170;
-            this.fp_Name_Sheet1.Cells.Get(13, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(13, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType171.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(13, 1).CellType = textCellType171;
-            this.fp_Name_Sheet1.Cells.Get(13, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(13, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType172.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(13, 2).CellType = textCellType172;
-            this.fp_Name_Sheet1.Cells.Get(13, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(13, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType173.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(13, 3).CellType = textCellType173;
-            this.fp_Name_Sheet1.Cells.Get(13, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(13, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType174.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(13, 4).CellType = textCellType174;
-            this.fp_Name_Sheet1.Cells.Get(13, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(13, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType175.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(13, 5).CellType = textCellType175;
-            this.fp_Name_Sheet1.Cells.Get(13, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(13, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType176.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(13, 6).CellType = textCellType176;
-            this.fp_Name_Sheet1.Cells.Get(13, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(13, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType177.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(13, 7).CellType = textCellType177;
-            this.fp_Name_Sheet1.Cells.Get(13, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(13, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType178.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(13, 8).CellType = textCellType178;
-            this.fp_Name_Sheet1.Cells.Get(13, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(13, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType179.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(13, 9).CellType = textCellType179;
-            this.fp_Name_Sheet1.Cells.Get(13, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(13, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType180.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(13, 10).CellType = textCellType180;
-            this.fp_Name_Sheet1.Cells.Get(13, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(13, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType181.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(13, 11).CellType = textCellType181;
-            this.fp_Name_Sheet1.Cells.Get(13, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(13, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType182.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(13, 12).CellType = textCellType182;
-            this.fp_Name_Sheet1.Cells.Get(13, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(13, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType183.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(14, 0).CellType = textCellType183;
-            this.fp_Name_Sheet1.Cells.Get(14, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(14, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType184.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(14, 1).CellType = textCellType184;
-            this.fp_Name_Sheet1.Cells.Get(14, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(14, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType185.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(14, 2).CellType = textCellType185;
-            this.fp_Name_Sheet1.Cells.Get(14, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(14, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType186.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(14, 3).CellType = textCellType186;
-            this.fp_Name_Sheet1.Cells.Get(14, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(14, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType187.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(14, 4).CellType = textCellType187;
-            this.fp_Name_Sheet1.Cells.Get(14, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(14, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType188.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(14, 5).CellType = textCellType188;
-            this.fp_Name_Sheet1.Cells.Get(14, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(14, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType189.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(14, 6).CellType = textCellType189;
-            this.fp_Name_Sheet1.Cells.Get(14, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(14, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType190.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(14, 7).CellType = textCellType190;
-            this.fp_Name_Sheet1.Cells.Get(14, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(14, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType191.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(14, 8).CellType = textCellType191;
-            this.fp_Name_Sheet1.Cells.Get(14, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(14, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType192.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(14, 9).CellType = textCellType192;
-            this.fp_Name_Sheet1.Cells.Get(14, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(14, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType193.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(14, 10).CellType = textCellType193;
-            this.fp_Name_Sheet1.Cells.Get(14, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(14, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType194.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(14, 11).CellType = textCellType194;
-            this.fp_Name_Sheet1.Cells.Get(14, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(14, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType195.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(14, 12).CellType = textCellType195;
-            this.fp_Name_Sheet1.Cells.Get(14, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(14, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType196.MaxLength = 16;
-            this.fp_Name_Sheet1.Cells.Get(15, 0).CellType = textCellType196;
-            this.fp_Name_Sheet1.Cells.Get(15, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(15, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType197.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(15, 1).CellType = textCellType197;
-            this.fp_Name_Sheet1.Cells.Get(15, 1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(15, 1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType198.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(15, 2).CellType = textCellType198;
-            this.fp_Name_Sheet1.Cells.Get(15, 2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(15, 2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType199.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(15, 3).CellType = textCellType199;
-            this.fp_Name_Sheet1.Cells.Get(15, 3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(15, 3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType200.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(15, 4).CellType = textCellType200;
-            this.fp_Name_Sheet1.Cells.Get(15, 4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(15, 4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType201.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(15, 5).CellType = textCellType201;
-            this.fp_Name_Sheet1.Cells.Get(15, 5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(15, 5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType202.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(15, 6).CellType = textCellType202;
-            this.fp_Name_Sheet1.Cells.Get(15, 6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(15, 6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType203.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(15, 7).CellType = textCellType203;
-            this.fp_Name_Sheet1.Cells.Get(15, 7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(15, 7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType204.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(15, 8).CellType = textCellType204;
-            this.fp_Name_Sheet1.Cells.Get(15, 8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(15, 8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType205.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(15, 9).CellType = textCellType205;
-            this.fp_Name_Sheet1.Cells.Get(15, 9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(15, 9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType206.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(15, 10).CellType = textCellType206;
-            this.fp_Name_Sheet1.Cells.Get(15, 10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(15, 10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType207.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(15, 11).CellType = textCellType207;
-            this.fp_Name_Sheet1.Cells.Get(15, 11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(15, 11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            textCellType208.MaxLength = 10;
-            this.fp_Name_Sheet1.Cells.Get(15, 12).CellType = textCellType208;
-            this.fp_Name_Sheet1.Cells.Get(15, 12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Cells.Get(15, 12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 0).Value = "Name";
-            this.fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 1).Value = "1 Load Name";
-            this.fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 2).Value = "2 Load Name";
-            this.fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 3).Value = "3 Load Name";
-            this.fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 4).Value = "4 Load Name";
-            this.fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 5).Value = "5 Load Name";
-            this.fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 6).Value = "6 Load Name";
-            this.fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 7).Value = "7 Load Name";
-            this.fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 8).Value = "8 Load Name";
-            this.fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 9).Value = "9 Load Name";
-            this.fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 10).Value = "10 Load Name";
-            this.fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 11).Value = "11 Load Name";
-            this.fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 12).Value = "12 Load Name";
-            textCellType209.MaxLength = 16;
-            this.fp_Name_Sheet1.Columns.Get(0).CellType = textCellType209;
-            this.fp_Name_Sheet1.Columns.Get(0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Columns.Get(0).Label = "Name";
-            this.fp_Name_Sheet1.Columns.Get(0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.Columns.Get(0).Width = 130F;
-            textCellType210.MaxLength = 16;
-            this.fp_Name_Sheet1.Columns.Get(1).CellType = textCellType210;
-            this.fp_Name_Sheet1.Columns.Get(1).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Columns.Get(1).Label = "1 Load Name";
-            this.fp_Name_Sheet1.Columns.Get(1).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.Columns.Get(1).Width = 80F;
-            textCellType211.MaxLength = 16;
-            this.fp_Name_Sheet1.Columns.Get(2).CellType = textCellType211;
-            this.fp_Name_Sheet1.Columns.Get(2).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Columns.Get(2).Label = "2 Load Name";
-            this.fp_Name_Sheet1.Columns.Get(2).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.Columns.Get(2).Width = 80F;
-            textCellType212.MaxLength = 16;
-            this.fp_Name_Sheet1.Columns.Get(3).CellType = textCellType212;
-            this.fp_Name_Sheet1.Columns.Get(3).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Columns.Get(3).Label = "3 Load Name";
-            this.fp_Name_Sheet1.Columns.Get(3).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.Columns.Get(3).Width = 80F;
-            textCellType213.MaxLength = 16;
-            this.fp_Name_Sheet1.Columns.Get(4).CellType = textCellType213;
-            this.fp_Name_Sheet1.Columns.Get(4).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Columns.Get(4).Label = "4 Load Name";
-            this.fp_Name_Sheet1.Columns.Get(4).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.Columns.Get(4).Width = 80F;
-            textCellType214.MaxLength = 16;
-            this.fp_Name_Sheet1.Columns.Get(5).CellType = textCellType214;
-            this.fp_Name_Sheet1.Columns.Get(5).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Columns.Get(5).Label = "5 Load Name";
-            this.fp_Name_Sheet1.Columns.Get(5).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.Columns.Get(5).Width = 80F;
-            textCellType215.MaxLength = 16;
-            this.fp_Name_Sheet1.Columns.Get(6).CellType = textCellType215;
-            this.fp_Name_Sheet1.Columns.Get(6).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Columns.Get(6).Label = "6 Load Name";
-            this.fp_Name_Sheet1.Columns.Get(6).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.Columns.Get(6).Width = 80F;
-            textCellType216.MaxLength = 16;
-            this.fp_Name_Sheet1.Columns.Get(7).CellType = textCellType216;
-            this.fp_Name_Sheet1.Columns.Get(7).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Columns.Get(7).Label = "7 Load Name";
-            this.fp_Name_Sheet1.Columns.Get(7).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.Columns.Get(7).Width = 80F;
-            textCellType217.MaxLength = 16;
-            this.fp_Name_Sheet1.Columns.Get(8).CellType = textCellType217;
-            this.fp_Name_Sheet1.Columns.Get(8).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Columns.Get(8).Label = "8 Load Name";
-            this.fp_Name_Sheet1.Columns.Get(8).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.Columns.Get(8).Width = 80F;
-            textCellType218.MaxLength = 16;
-            this.fp_Name_Sheet1.Columns.Get(9).CellType = textCellType218;
-            this.fp_Name_Sheet1.Columns.Get(9).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Columns.Get(9).Label = "9 Load Name";
-            this.fp_Name_Sheet1.Columns.Get(9).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.Columns.Get(9).Width = 80F;
-            textCellType219.MaxLength = 16;
-            this.fp_Name_Sheet1.Columns.Get(10).CellType = textCellType219;
-            this.fp_Name_Sheet1.Columns.Get(10).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Columns.Get(10).Label = "10 Load Name";
-            this.fp_Name_Sheet1.Columns.Get(10).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.Columns.Get(10).Width = 80F;
-            textCellType220.MaxLength = 16;
-            this.fp_Name_Sheet1.Columns.Get(11).CellType = textCellType220;
-            this.fp_Name_Sheet1.Columns.Get(11).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Columns.Get(11).Label = "11 Load Name";
-            this.fp_Name_Sheet1.Columns.Get(11).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.Columns.Get(11).Width = 80F;
-            textCellType221.MaxLength = 16;
-            this.fp_Name_Sheet1.Columns.Get(12).CellType = textCellType221;
-            this.fp_Name_Sheet1.Columns.Get(12).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.Columns.Get(12).Label = "12 Load Name";
-            this.fp_Name_Sheet1.Columns.Get(12).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Bottom;
-            this.fp_Name_Sheet1.Columns.Get(12).Width = 80F;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(0, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(0, 0).Value = "测量模块1";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(0, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(1, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(1, 0).Value = "测量模块2";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(1, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(2, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(2, 0).Value = "测量模块3";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(2, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(3, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(3, 0).Value = "测量模块4";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(3, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(4, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(4, 0).Value = "测量模块5";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(4, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(5, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(5, 0).Value = "测量模块6";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(5, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(6, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(6, 0).Value = "测量模块7";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(6, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(7, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(7, 0).Value = "测量模块8";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(7, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(8, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(8, 0).Value = "测量模块9";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(8, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(9, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(9, 0).Value = "测量模块10";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(9, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(10, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(10, 0).Value = "测量模块11";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(10, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(11, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(11, 0).Value = "测量模块12";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(11, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(12, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(12, 0).Value = "测量模块13";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(12, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(13, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(13, 0).Value = "测量模块14";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(13, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(14, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(14, 0).Value = "测量模块15";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(14, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(15, 0).HorizontalAlignment = FarPoint.Win.Spread.CellHorizontalAlignment.Center;
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(15, 0).Value = "测量模块16";
-            this.fp_Name_Sheet1.RowHeader.Cells.Get(15, 0).VerticalAlignment = FarPoint.Win.Spread.CellVerticalAlignment.Top;
-            this.fp_Name_Sheet1.RowHeader.Columns.Default.Resizable = false;
-            this.fp_Name_Sheet1.RowHeader.Columns.Get(0).Width = 169F;
-            this.fp_Name_Sheet1.Rows.Get(0).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(0).Label = "测量模块1";
-            this.fp_Name_Sheet1.Rows.Get(1).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(1).Label = "测量模块2";
-            this.fp_Name_Sheet1.Rows.Get(2).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(2).Label = "测量模块3";
-            this.fp_Name_Sheet1.Rows.Get(3).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(3).Label = "测量模块4";
-            this.fp_Name_Sheet1.Rows.Get(4).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(4).Label = "测量模块5";
-            this.fp_Name_Sheet1.Rows.Get(5).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(5).Label = "测量模块6";
-            this.fp_Name_Sheet1.Rows.Get(6).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(6).Label = "测量模块7";
-            this.fp_Name_Sheet1.Rows.Get(7).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(7).Label = "测量模块8";
-            this.fp_Name_Sheet1.Rows.Get(8).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(8).Label = "测量模块9";
-            this.fp_Name_Sheet1.Rows.Get(9).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(9).Label = "测量模块10";
-            this.fp_Name_Sheet1.Rows.Get(10).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(10).Label = "测量模块11";
-            this.fp_Name_Sheet1.Rows.Get(11).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(11).Label = "测量模块12";
-            this.fp_Name_Sheet1.Rows.Get(12).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(12).Label = "测量模块13";
-            this.fp_Name_Sheet1.Rows.Get(13).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(13).Label = "测量模块14";
-            this.fp_Name_Sheet1.Rows.Get(14).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(14).Label = "测量模块15";
-            this.fp_Name_Sheet1.Rows.Get(15).Height = 22F;
-            this.fp_Name_Sheet1.Rows.Get(15).Label = "测量模块16";
-            this.fp_Name_Sheet1.ReferenceStyle = FarPoint.Win.Spread.Model.ReferenceStyle.A1;
-            // 
-            // btn_Download
-            // 
-            this.btn_Download.Location = new System.Drawing.Point(868, 536);
-            this.btn_Download.Name = "btn_Download";
-            this.btn_Download.Size = new System.Drawing.Size(120, 40);
-            this.btn_Download.TabIndex = 10;
-            this.btn_Download.Text = "下载";
-            this.btn_Download.UseVisualStyleBackColor = true;
-            this.btn_Download.Click += new System.EventHandler(this.btn_Download_Click);
-            // 
-            // btn_Upload
-            // 
-            this.btn_Upload.Location = new System.Drawing.Point(702, 536);
-            this.btn_Upload.Name = "btn_Upload";
-            this.btn_Upload.Size = new System.Drawing.Size(120, 40);
-            this.btn_Upload.TabIndex = 9;
-            this.btn_Upload.Text = "上传";
-            this.btn_Upload.UseVisualStyleBackColor = true;
-            this.btn_Upload.Click += new System.EventHandler(this.btn_Upload_Click);
-            // 
-            // button1
-            // 
-            this.button1.Location = new System.Drawing.Point(548, 536);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(120, 40);
-            this.button1.TabIndex = 10;
-            this.button1.Text = "默认值";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
-            // 
-            // FrmSetup
-            // 
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.BackColor = System.Drawing.Color.White;
-            this.ClientSize = new System.Drawing.Size(1026, 603);
-            this.Controls.Add(this.button1);
-            this.Controls.Add(this.btn_Upload);
-            this.Controls.Add(this.btn_Download);
-            this.Controls.Add(this.tabControl1);
-            this.Name = "FrmSetup";
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Activated += new System.EventHandler(this.FrmSetup_Activated);
-            this.Load += new System.EventHandler(this.FrmSetup_Load);
-            this.tabControl1.ResumeLayout(false);
-            this.tp_Serial.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.fp_Serial)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.fp_Serial_Sheet1)).EndInit();
-            this.tp_Name.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.fp_Name)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.fp_Name_Sheet1)).EndInit();
-            this.ResumeLayout(false);
+        private const int PARAM_START = 0x0000;
+        private const int PARAM_REGISTERS = 40;
+        /// <summary>
+        /// 名称块：每个测量模块一块，name1[i] 16 字节 + name[i, 0..11] 各 10 字节，共 68 个寄存器
+        /// </summary>
+        private const int NAME_START = 0x0100;
+        private const int NAME_REGISTERS = 68;
+        private const int NAME1_BYTES = 16;
+        private const int NAME_BYTES = 10;
+        #endregion
 
+        private Ini ini;
+        /// <summary>
+        /// 当前选中的页：0 参数设置，1 测量模块名称；上传、下载、默认值只作用于这一页
+        /// </summary>
+        private int iTabIndex = 0;
+
+        public FrmSetup()
+        {
+            InitializeComponent();
         }
 
-        private System.Windows.Forms.TabControl tabControl1;
-        private System.Windows.Forms.TabPage tp_Serial;
-        private System.Windows.Forms.TabPage tp_Name;
-        private FarPoint.Win.Spread.FpSpread fp_Serial;
-        private FarPoint.Win.Spread.SheetView fp_Serial_Sheet1;
-        private System.Windows.Forms.Button btn_Upload;
-        private System.Windows.Forms.Button btn_Download;
-        private FarPoint.Win.Spread.FpSpread fp_Name;
-        /// <summary>
-        /// Column 0 holds the module name (16 characters); columns 1-12 hold the twelve load names.
-        /// </summary>
-        private FarPoint.Win.Spread.SheetView fp_Name_Sheet1;
-        private System.Windows.Forms.Button button1;
-    }
+        private void FrmSetup_Load(object sender, EventArgs e)
+        {
+            Setmultilanguage();
+        }
 
+        private void FrmSetup_Activated(object sender, EventArgs e)
+        {
+            GlobalClass.FormType = 2;
+        }
+
+        private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            iTabIndex = tabControl1.SelectedIndex;
+        }
+
+        #region 多语言
+        private void Setmultilanguage()
+        {
+            try
+            {
+                ini = new Ini(GlobalClass.strLanguage);
+                this.Text = ini.ReadValue("Main", "Setup");
+                tp_Serial.Text = ini.ReadValue("Setup", "Parameter");
+                tp_Name.Text = ini.ReadValue("Setup", "Name");
+                btn_Upload.Text = ini.ReadValue("Setup", "Upload");
+                btn_Download.Text = ini.ReadValue("Setup", "Download");
+                button1.Text = ini.ReadValue("Setup", "Default");
+                fp_Serial_Sheet1.ColumnHeader.Cells.Get(0, 0).Value = ini.ReadValue("Setup", "BaudRate");
+                fp_Serial_Sheet1.ColumnHeader.Cells.Get(0, 1).Value = ini.ReadValue("Setup", "Parity");
+                for (int i = 0; i < 5; i++)
+                {
+                    fp_Serial_Sheet1.RowHeader.Cells.Get(i, 0).Value = ini.ReadValue("Setup", "Row" + i);
+                }
+                for (int i = 0; i < 16; i++)
+                {
+                    fp_Serial_Sheet1.RowHeader.Cells.Get(5 + i, 0).Value = string.Format(ini.ReadValue("Setup", "ModuleAddress"), i + 1);
+                    fp_Name_Sheet1.RowHeader.Cells.Get(i, 0).Value = string.Format(ini.ReadValue("Setup", "Module"), i + 1);
+                }
+                fp_Name_Sheet1.ColumnHeader.Cells.Get(0, 0).Value = ini.ReadValue("Setup", "ModuleName");
+                for (int j = 1; j < 13; j++)
+                {
+                    fp_Name_Sheet1.ColumnHeader.Cells.Get(0, j).Value = string.Format(ini.ReadValue("Setup", "LoadName"), j);
+                }
+            }
+            catch (Exception ex)
+            {
+                BaseData.BaseData.WriteLog(GlobalClass.blWriteLog, "FrmSetup:Setmultilanguage():" + ex.ToString());
+            }
+        }
+        #endregion
+
+        #region 表格与 ClsRIDCMC
+        private void GridToCls(ClsRIDCMC cls)
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                for (int j = 0; j < 2; j++)
+                {
+                    Cell cell = fp_Serial_Sheet1.Cells.Get(i, j);
+                    cls.Com_Set[i, j] = Math.Max(0, Array.IndexOf(((ComboBoxCellType)cell.CellType).Items, cell.Text));
+                }
+            }
+            cls.address = Convert.ToInt32(fp_Serial_Sheet1.Cells.Get(3, 0).Value);
+            cls.number = Convert.ToInt32(fp_Serial_Sheet1.Cells.Get(4, 0).Value);
+            // 表格显示 16 个测量模块地址（第 0 列），add 的其余项保持 0
+            for (int i = 0; i < 16; i++)
+            {
+                cls.add[i] = Convert.ToInt32(fp_Serial_Sheet1.Cells.Get(5 + i, 0).Value);
+                cls.name1[i] = fp_Name_Sheet1.Cells.Get(i, 0).Text;
+                for (int j = 0; j < 12; j++)
+                {
+                    cls.name[i, j] = fp_Name_Sheet1.Cells.Get(i, j + 1).Text;
+                }
+            }
+        }
+
+        private void ClsToGrid(ClsRIDCMC cls)
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                for (int j = 0; j < 2; j++)
+                {
+                    Cell cell = fp_Serial_Sheet1.Cells.Get(i, j);
+                    string[] items = ((ComboBoxCellType)cell.CellType).Items;
+                    cell.Value = items[Math.Min(Math.Max(cls.Com_Set[i, j], 0), items.Length - 1)];
+                }
+            }
+            fp_Serial_Sheet1.Cells.Get(3, 0).Value = cls.address;
+            fp_Serial_Sheet1.Cells.Get(4, 0).Value = cls.number;
+            for (int i = 0; i < 16; i++)
+            {
+                fp_Serial_Sheet1.Cells.Get(5 + i, 0).Value = cls.add[i];
+                fp_Name_Sheet1.Cells.Get(i, 0).Value = cls.name1[i];
+                for (int j = 0; j < 12; j++)
+                {
+                    fp_Name_Sheet1.Cells.Get(i, j + 1).Value = cls.name[i, j];
+                }
+            }
+        }
+        #endregion
+
+        #region ClsRIDCMC 与寄存器
+        private static void SetRegister(byte[] buff, int iRegister, int iValue)
+        {
+            buff[iRegister * 2] = (byte)(iValue >> 8);
+            buff[iRegister * 2 + 1] = (byte)iValue;
+        }
+
+        private static int GetRegister(byte[] buff, int iRegister)
+        {
+            return BaseData.BaseData.ByteToUInt16(buff, iRegister * 2);
+        }
+
+        /// <summary>
+        /// 参数块：Com_Set 按行，随后 address、number、add
+        /// </summary>
+        private static byte[] ParamToBytes(ClsRIDCMC cls)
+        {
+            byte[] buff = new byte[PARAM_REGISTERS * 2];
+            for (int i = 0; i < 6; i++)
+                SetRegister(buff, i, cls.Com_Set[i / 2, i % 2]);
+            SetRegister(buff, 6, cls.address);
+            SetRegister(buff, 7, cls.number);
+            for (int i = 0; i < 32; i++)
+                SetRegister(buff, 8 + i, cls.add[i]);
+            return buff;
+        }
+
+        private static void BytesToParam(byte[] buff, ClsRIDCMC cls)
+        {
+            for (int i = 0; i < 6; i++)
+                cls.Com_Set[i / 2, i % 2] = GetRegister(buff, i);
+            cls.address = GetRegister(buff, 6);
+            cls.number = GetRegister(buff, 7);
+            for (int i = 0; i < 32; i++)
+                cls.add[i] = GetRegister(buff, 8 + i);
+        }
+
+        /// <summary>
+        /// 文字按 Encoding.Default 编码，截断或补 0 到 iLength 字节
+        /// </summary>
+        private static void SetText(byte[] buff, int iOffset, int iLength, string strText)
+        {
+            byte[] bText = Encoding.Default.GetBytes(strText ?? "");
+            Array.Copy(bText, 0, buff, iOffset, Math.Min(bText.Length, iLength));
+        }
+
+        private static string GetText(byte[] buff, int iOffset, int iLength)
+        {
+            return Encoding.Default.GetString(buff, iOffset, iLength).TrimEnd('\0');
+        }
+
+        private static byte[] NameToBytes(ClsRIDCMC cls, int iModule)
+        {
+            byte[] buff = new byte[NAME_REGISTERS * 2];
+            SetText(buff, 0, NAME1_BYTES, cls.name1[iModule]);
+            for (int j = 0; j < 12; j++)
+                SetText(buff, NAME1_BYTES + j * NAME_BYTES, NAME_BYTES, cls.name[iModule, j]);
+            return buff;
+        }
+
+        private static void BytesToName(byte[] buff, ClsRIDCMC cls, int iModule)
+        {
+            cls.name1[iModule] = GetText(buff, 0, NAME1_BYTES);
+            for (int j = 0; j < 12; j++)
+                cls.name[iModule, j] = GetText(buff, NAME1_BYTES + j * NAME_BYTES, NAME_BYTES);
+        }
+
+        private static bool ReadWrite(string gh, int iStart, ref byte[] buff, ref string messageH)
+        {
+            return SharingFunction.GETorSET(GlobalClass.strIP, GlobalClass.iPort, GlobalClass.strPortName, GlobalClass.iBaudRate, GlobalClass.iDatabits, GlobalClass.strParity, GlobalClass.strStopbits, GlobalClass.iWritetimeout, GlobalClass.iReadtimeout, GlobalClass.strAddress, gh, iStart.ToString("x4"), ref buff, ref messageH);
+        }
+        #endregion
+
+        #region 上传（设备 → 表格）
+        private void btn_Upload_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                ClsRIDCMC cls = new ClsRIDCMC();
+                GridToCls(cls);
+                string messageH = "";
+                bool blResult = true;
+                if (iTabIndex == 0)
+                {
+                    byte[] buff = new byte[PARAM_REGISTERS * 2];
+                    blResult = ReadWrite("03", PARAM_START, ref buff, ref messageH);
+                    if (blResult)
+                        BytesToParam(buff, cls);
+                }
+                else
+                {
+                    for (int i = 0; i < 16 && blResult; i++)
+                    {
+                        byte[] buff = new byte[NAME_REGISTERS * 2];
+                        blResult = ReadWrite("03", NAME_START + i * NAME_REGISTERS, ref buff, ref messageH);
+                        if (blResult)
+                            BytesToName(buff, cls, i);
+                    }
+                }
+                // 全部读成功才写入表格，失败时表格保持原样
+                if (blResult)
+                {
+                    ClsToGrid(cls);
+                    MessageBox.Show(ini.ReadValue("Setup", "UploadSuccess"), btn_Upload.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
+                else
+                    MessageBox.Show(ini.ReadValue("Setup", "UploadFail") + messageH, btn_Upload.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            catch (Exception ex)
+            {
+                BaseData.BaseData.WriteLog(GlobalClass.blWriteLog, "FrmSetup:btn_Upload_Click:" + ex.ToString());
+            }
+        }
+        #endregion
+
+        #region 下载（表格 → 设备）
+        private void btn_Download_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                ClsRIDCMC cls = new ClsRIDCMC();
+                GridToCls(cls);
+                string messageH = "";
+                bool blResult = true;
+                if (iTabIndex == 0)
+                {
+                    byte[] buff = ParamToBytes(cls);
+                    blResult = ReadWrite("10", PARAM_START, ref buff, ref messageH);
+                }
+                else
+                {
+                    for (int i = 0; i < 16 && blResult; i++)
+                    {
+                        byte[] buff = NameToBytes(cls, i);
+                        blResult = ReadWrite("10", NAME_START + i * NAME_REGISTERS, ref buff, ref messageH);
+                    }
+                }
+                if (blResult)
+                    MessageBox.Show(ini.ReadValue("Setup", "DownloadSuccess"), btn_Download.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                else
+                    MessageBox.Show(ini.ReadValue("Setup", "DownloadFail") + messageH, btn_Download.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            catch (Exception ex)
+            {
+                BaseData.BaseData.WriteLog(GlobalClass.blWriteLog, "FrmSetup:btn_Download_Click:" + ex.ToString());
+            }
+        }
+        #endregion
+
+        #region 默认值
+        /// <summary>
+        /// 默认值：三路通信 9600bps、N,8,1；C1 地址 1；测量模块 16 个，地址 2-17；
+        /// 模块名 Module1-16，负载名 Load1-12
+        /// </summary>
+        private void button1_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                ClsRIDCMC cls = new ClsRIDCMC();
+                GridToCls(cls);
+                if (iTabIndex == 0)
+                {
+                    for (int i = 0; i < 3; i++)
+                    {
+                        cls.Com_Set[i, 0] = 3;
+                        cls.Com_Set[i, 1] = 0;
+                    }
+                    cls.address = 1;
+                    cls.number = 16;
+                    for (int i = 0; i < 16; i++)
+                        cls.add[i] = i + 2;
+                }
+                else
+                {
+                    for (int i = 0; i < 16; i++)
+                    {
+                        cls.name1[i] = "Module" + (i + 1);
+                        for (int j = 0; j < 12; j++)
+                            cls.name[i, j] = "Load" + (j + 1);
+                    }
+                }
+                ClsToGrid(cls);
+            }
+            catch (Exception ex)
+            {
+                BaseData.BaseData.WriteLog(GlobalClass.blWriteLog, "FrmSetup:button1_Click:" + ex.ToString());
+            }
+        }
+        #endregion
+    }
 }

@@ -31,6 +31,61 @@ namespace BaseData
         /// </summary>
         public static bool blUserModel = true;//当为false时，是管理员模式
 
+        //当前打开的页面：-1 无，0 连接，2 设置
+        public static int FormType = -1;
+        //连接状态
+        public static RIDCMC.Clsbool clsbool = new RIDCMC.Clsbool();
+
+        #region 通讯参数（IP 为空时走串口）
+        public static string strIP = "";
+        public static int iPort = 502;
+        public static string strPortName = "COM1";
+        public static int iBaudRate = 9600;
+        public static int iDatabits = 8;
+        public static string strParity = "None";
+        public static string strStopbits = "One";
+        public static int iWritetimeout = 1000;
+        public static int iReadtimeout = 1000;
+        public static string strAddress = "1";
+        #endregion
+
+        #region 读取配置
+        /// <summary>
+        /// 读取程序目录下的 Config.ini，没有的文件或键保留默认值
+        /// </summary>
+        public static void ReadConfig()
+        {
+            try
+            {
+                strAppPath = AppDomain.CurrentDomain.BaseDirectory;
+                Language.Ini ini = new Language.Ini(System.IO.Path.Combine(strAppPath, "Config.ini"), true);
+                strLanguage = ConfigValue(ini, "Language", strLanguage);
+                blWriteLog = bool.Parse(ConfigValue(ini, "WriteLog", blWriteLog.ToString()));
+                strIP = ConfigValue(ini, "IP", strIP);
+                iPort = int.Parse(ConfigValue(ini, "Port", iPort.ToString()));
+                strPortName = ConfigValue(ini, "PortName", strPortName);
+                iBaudRate = int.Parse(ConfigValue(ini, "BaudRate", iBaudRate.ToString()));
+                iDatabits = int.Parse(ConfigValue(ini, "DataBits", iDatabits.ToString()));
+                strParity = ConfigValue(ini, "Parity", strParity);
+                strStopbits = ConfigValue(ini, "StopBits", strStopbits);
+                iWritetimeout = int.Parse(ConfigValue(ini, "WriteTimeout", iWritetimeout.ToString()));
+                iReadtimeout = int.Parse(ConfigValue(ini, "ReadTimeout", iReadtimeout.ToString()));
+                strAddress = ConfigValue(ini, "Address", strAddress);
+            }
+            catch (Exception ex)
+            {
+                BaseData.WriteLog(blWriteLog, "GlobalClass:ReadConfig():" + ex.ToString());
+            }
+        }
+
+        private static string ConfigValue(Language.Ini ini, string strKey, string strDefault)
+        {
+            // 键不存在时 ReadValue 返回 ""，保留默认值；IP 可以写成空
+            string strValue = ini.ReadValue("Config", strKey);
+            return strValue == "" && strKey != "IP" ? strDefault : strValue;
+        }
+        #endregion
+
         public static ClsString clsStrRxTx = new ClsString();
               
         //ModBus通讯(串口)

@@ -4,7 +4,6 @@ using System.IO;
 using System.Data.OleDb;
 using System.Data;
 using Microsoft.Win32;
-using ExportToExcelDemo;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 using NPOI.SS.Util;

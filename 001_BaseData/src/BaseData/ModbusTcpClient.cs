@@ -157,7 +157,7 @@ namespace BaseData
         /// every byte except the last two. Those two bytes are the slot the result goes into. The
         /// buffer must therefore be at least two bytes long; with exactly two, the result is FF FF.
         /// </summary>
-        private void GetCRC(byte[] message, ref byte[] CRC)
+        internal static void GetCRC(byte[] message, ref byte[] CRC)
         {
             // Worked example: for the frame 01 03 00 00 00 01 the result is 0x840A, written low
             // byte first as 84 0A.
@@ -194,7 +194,7 @@ namespace BaseData
         /// For longer frames, any payload after byte 5 must already be in place, because the CRC
         /// covers it.
         /// </summary>
-        private void BuildMessage(byte address, byte type, ushort start, ushort registers, ref byte[] message)
+        internal static void BuildMessage(byte address, byte type, ushort start, ushort registers, ref byte[] message)
         {
             Byte[] CRC = new byte[2];
 
