@@ -147,7 +147,7 @@ namespace FarPoint.Win.Spread
                 else
                     ShowValue(cell);
             }
-            else if (text != null && strText.Length > text.MaxLength)
+            else if ((text != null && strText.Length > text.MaxLength) || (type is ComboBoxCellType && Array.IndexOf(((ComboBoxCellType)type).Items, strText) < 0))
                 ShowValue(cell);
             else
                 cell.Value = strText;
@@ -155,10 +155,18 @@ namespace FarPoint.Win.Spread
 
         private void dgv_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
         {
+            BaseCellType type = Sheet.TypeOf(dgv.CurrentCell.RowIndex, dgv.CurrentCell.ColumnIndex);
             TextBox txt = e.Control as TextBox;
-            TextCellType text = Sheet.TypeOf(dgv.CurrentCell.RowIndex, dgv.CurrentCell.ColumnIndex) as TextCellType;
+            ComboBox cmb = e.Control as ComboBox;
             if (txt != null)
-                txt.MaxLength = text != null ? text.MaxLength : 32767;
+                txt.MaxLength = type is TextCellType ? ((TextCellType)type).MaxLength : 32767;
+            if (cmb != null && type is ComboBoxCellType)
+            {
+                // 下拉框列出单元格类型的 Items，并选中当前值
+                cmb.Items.Clear();
+                cmb.Items.AddRange(((ComboBoxCellType)type).Items);
+                cmb.SelectedItem = Sheet.Cells.Get(dgv.CurrentCell.RowIndex, dgv.CurrentCell.ColumnIndex).Value;
+            }
         }
 
         /// <summary>
