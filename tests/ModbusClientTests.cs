@@ -84,6 +84,11 @@ namespace RIDCMC.Tests
             byte[] regs = new byte[4];
             Assert.True(rtu.SendFc03("1", "0070", 2, ref regs), rtu.modbusStatus);
             Assert.Equal(new byte[] { 0xCA, 0xFE, 0x00, 0x2A }, regs);
+            // FC04 读输入寄存器，不是保持寄存器
+            TestDevice.Slave.InputRegisters[0x70] = 0x0102;
+            short[] input = new short[1];
+            Assert.True(rtu.SendFc04("1", "0070", 1, ref input), rtu.modbusStatus);
+            Assert.Equal(0x0102, input[0]);
 
             // 自定义帧：CRC 由客户端加上，应答经 CRC 校验
             string strSend = "01 06 00 71 12 34", strResponse = "";

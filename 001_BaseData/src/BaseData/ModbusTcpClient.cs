@@ -1746,8 +1746,8 @@ namespace BaseData
             }
         }
        /// <summary>
-       /// Builds, sends and checks with function code 3, as the other register reads do, so it
-       /// targets the same registers as SendFc03.
+       /// Reads input registers with function code 4; the frame and the reply layout are those of
+       /// the function 3 read.
        /// </summary>
        public bool SendFc04(string strDeviceAddress, string strStart, int iregisters, ref short[] values)
         {
@@ -1756,13 +1756,13 @@ namespace BaseData
                 byte address = Convert.ToByte(strDeviceAddress); //byte value format
                 ushort start = (ushort)Convert.ToInt16(strStart, 16);//16进制转换
                 ushort registers = (ushort)iregisters;
-                //Function 3 request is always 8 bytes:
+                //Function 4 request is always 8 bytes:
                 byte[] message = new byte[8];
-                //Function 3 response buffer:
+                //Function 4 response buffer:
                 byte[] response = new byte[5 + 2 * registers];
 
                 //Build outgoing modbus message:
-                BuildMessage(address, 3, start, registers, ref message);
+                BuildMessage(address, 4, start, registers, ref message);
 
                 int receiveCount = 0;
                 try
@@ -1791,7 +1791,7 @@ namespace BaseData
                 if (CheckResponse(response))
                 {
                     //Return requested register values:
-                    if (response[1] == 3)
+                    if (response[1] == 4)
                     {
                         for (int i = 0; i < (response.Length - 5) / 2; i++)
                         {
@@ -1833,13 +1833,13 @@ namespace BaseData
                 byte address = Convert.ToByte(strDeviceAddress); //byte value format
                 ushort start = (ushort)Convert.ToInt16(strStart, 16);//16进制转换
                 ushort registers = (ushort)iregisters;
-                //Function 3 request is always 8 bytes:
+                //Function 4 request is always 8 bytes:
                 byte[] message = new byte[8];
-                //Function 3 response buffer:
+                //Function 4 response buffer:
                 byte[] response = new byte[5 + 2 * registers];
 
                 //Build outgoing modbus message:
-                BuildMessage(address, 3, start, registers, ref message);
+                BuildMessage(address, 4, start, registers, ref message);
 
                 int receiveCount = 0;
                 try
@@ -1867,7 +1867,7 @@ namespace BaseData
                 if (CheckResponse(response))
                 {
                     //Return requested register values:
-                    if (response[1] == 3)
+                    if (response[1] == 4)
                     {
                         for (int i = 0; i < (response.Length - 5) / 2; i++)
                         {
@@ -1909,13 +1909,13 @@ namespace BaseData
                 byte address = Convert.ToByte(strDeviceAddress); //byte value format
                 ushort start = (ushort)Convert.ToInt16(strStart, 16);//16进制转换
                 ushort registers = (ushort)iregisters;
-                //Function 3 request is always 8 bytes:
+                //Function 4 request is always 8 bytes:
                 byte[] message = new byte[8];
-                //Function 3 response buffer:
+                //Function 4 response buffer:
                 byte[] response = new byte[5 + 2 * registers];
 
                 //Build outgoing modbus message:
-                BuildMessage(address, 3, start, registers, ref message);
+                BuildMessage(address, 4, start, registers, ref message);
 
                 int receiveCount = 0;
                 try
@@ -1944,7 +1944,7 @@ namespace BaseData
                 if (CheckResponse(response))
                 {
                     //Return requested register values:
-                    if (response[1] == 3)
+                    if (response[1] == 4)
                     {
                         for (int i = 3; i < response.Length - 2; i++)
                         {
