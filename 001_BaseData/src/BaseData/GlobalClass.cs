@@ -58,7 +58,7 @@ namespace BaseData
             try
             {
                 strAppPath = AppDomain.CurrentDomain.BaseDirectory;
-                Language.Ini ini = new Language.Ini(System.IO.Path.Combine(strAppPath, "Config.ini"), true);
+                Language.Ini ini = Language.Ini.Open(System.IO.Path.Combine(strAppPath, "Config.ini"));
                 strLanguage = ConfigValue(ini, "Language", strLanguage);
                 blWriteLog = bool.Parse(ConfigValue(ini, "WriteLog", blWriteLog.ToString()));
                 strIP = ConfigValue(ini, "IP", strIP);

@@ -70,11 +70,34 @@ namespace BaseData
             return iCount;
         }
 
-        private bool CheckResponse(byte[] response, int iCount)
+        /// <summary>
+        /// 收发一帧并检查 CRC 与功能码，失败时 modbusStatus 说明原因
+        /// </summary>
+        private bool Request(byte[] message, byte[] response, string strEvent)
         {
+            int iCount = 0;
+            try
+            {
+                iCount = Exchange(message, response);
+            }
+            catch (Exception ex)
+            {
+                modbusStatus = "Error in " + strEvent + " event: " + ex.Message;
+                return false;
+            }
             byte[] frame = new byte[iCount];
             Array.Copy(response, frame, iCount);
-            return new ModbusTcpClient().CheckResponse(frame);
+            if (!new ModbusTcpClient().CheckResponse(frame))
+            {
+                modbusStatus = "CRC error";
+                return false;
+            }
+            if (response[1] != message[1])
+            {
+                modbusStatus = "Error Code: " + response[1].ToString("X2") + " " + response[2].ToString("X2");
+                return false;
+            }
+            return true;
         }
         #endregion
 
@@ -90,26 +113,8 @@ namespace BaseData
                 byte[] response = new byte[5 + 2 * registers];
                 ModbusTcpClient.BuildMessage(address, 3, start, registers, ref message);
 
-                int iCount = 0;
-                try
-                {
-                    iCount = Exchange(message, response);
-                }
-                catch (Exception ex)
-                {
-                    modbusStatus = "Error in read event: " + ex.Message;
+                if (!Request(message, response, "read"))
                     return false;
-                }
-                if (!CheckResponse(response, iCount))
-                {
-                    modbusStatus = "CRC error";
-                    return false;
-                }
-                if (response[1] != 3)
-                {
-                    modbusStatus = "Error Code: " + response[1].ToString("X2") + " " + response[2].ToString("X2");
-                    return false;
-                }
                 Array.Copy(response, 3, values, 0, 2 * registers);
                 modbusStatus = "Read successful";
                 return true;
@@ -139,26 +144,8 @@ namespace BaseData
                 Array.Copy(values, 0, message, 7, 2 * registers);
                 ModbusTcpClient.BuildMessage(address, 16, start, registers, ref message);
 
-                int iCount = 0;
-                try
-                {
-                    iCount = Exchange(message, response);
-                }
-                catch (Exception ex)
-                {
-                    modbusStatus = "Error in write event: " + ex.Message;
+                if (!Request(message, response, "write"))
                     return false;
-                }
-                if (!CheckResponse(response, iCount))
-                {
-                    modbusStatus = "CRC error";
-                    return false;
-                }
-                if (response[1] != 16)
-                {
-                    modbusStatus = "Error Code: " + response[1].ToString("X2") + " " + response[2].ToString("X2");
-                    return false;
-                }
                 modbusStatus = "Write successful";
                 return true;
             }

@@ -16,14 +16,25 @@ namespace Language
         /// 读取程序目录下的 Language/strLanguage.ini
         /// </summary>
         public Ini(string strLanguage)
-            : this(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Language"), strLanguage + ".ini"), true)
+        {
+            Load(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Language"), strLanguage + ".ini"));
+        }
+
+        private Ini()
         {
         }
 
         /// <summary>
-        /// 读取指定路径的 ini 文件，文件不存在时为空
+        /// 读取指定路径的 ini 文件（如 Config.ini），文件不存在时为空
         /// </summary>
-        public Ini(string strFile, bool blPath)
+        public static Ini Open(string strFile)
+        {
+            Ini ini = new Ini();
+            ini.Load(strFile);
+            return ini;
+        }
+
+        private void Load(string strFile)
         {
             if (!File.Exists(strFile))
                 return;
