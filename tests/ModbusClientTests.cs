@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using BaseData;
 using Xunit;
 
@@ -73,6 +75,18 @@ namespace RIDCMC.Tests
             // 126 个寄存器超出一次读取的上限：设备回异常应答 83 02
             Assert.False(mdbs.SendFc03(strIP, iPort, "1", "0000", 126, ref regs));
             Assert.Equal("Error Code: 01 83", mdbs.modbusStatus);
+
+            // 连上但设备不回答：超时后这次的连接要关掉，不留在 ClientSocket 里
+            TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            int iSilentPort = ((IPEndPoint)silent.LocalEndpoint).Port;
+            Assert.False(mdbs.SendFc03(strIP, iSilentPort, "1", "0000", 1, ref regs));
+            Assert.Null(mdbs.ClientSocket);
+            Assert.False(mdbs.SendFc06(strIP, iSilentPort, "1", "0000", (short)1));
+            Assert.Null(mdbs.ClientSocket);
+            Assert.False(mdbs.TestConnection(strIP, iSilentPort, 1));
+            Assert.Null(mdbs.ClientSocket);
+            silent.Stop();
         }
 
         [Fact]
@@ -96,6 +110,14 @@ namespace RIDCMC.Tests
             Assert.Equal(0x1234, TestDevice.Slave.HoldingRegisters[0x71]);
             Assert.StartsWith("01 06 00 71 12 34", strResponse);
             Assert.True(rtu.Close());
+
+            // 校准帧走 MBAP 头：回应只含收到的字节（读一个寄存器：6 + 5 字节）
+            ModbusTcpClient calibration = new ModbusTcpClient();
+            Assert.True(calibration.Open(strIP, TestDevice.iTcpPort), calibration.modbusStatus);
+            byte[] bResponse;
+            Assert.True(calibration.SendCalibration(new byte[] { 1, 3, 0, 0x70, 0, 1, 0, 0 }, out bResponse), calibration.modbusStatus);
+            Assert.Equal(new byte[] { 0, 0, 0, 0, 0, 5, 1, 3, 2, 0xCA, 0xFE }, bResponse);
+            Assert.True(calibration.Close());
         }
     }
 }

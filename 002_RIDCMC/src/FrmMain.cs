@@ -107,6 +107,7 @@ namespace RIDCMC
             // Modal, and built anew on each click, so its texts and the device version are read
             // again every time.
             fmhp.ShowDialog();
+            fmhp.Dispose();
         } 
         #endregion
 

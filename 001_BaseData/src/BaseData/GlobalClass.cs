@@ -197,7 +197,8 @@ namespace BaseData
                         int Integer = (int)dThousand;
                         string strDecimalPlaces = DecimalPlaces(dThousand);
 
-                        return Integer + "." + strDecimalPlaces.Substring(0, 3) + @"k" + WhOrvarh;
+                        // -0.5 的整数部分是 0，负号另加
+                        return (dThousand < 0 && Integer == 0 ? "-" : "") + Integer + "." + strDecimalPlaces.Substring(0, 3) + @"k" + WhOrvarh;
                     } else if (EE >= 100000000 && EE < 1000000000) {
                         decimal dThousand = dEn / 1000;
                         int Integer = (int)dThousand;
@@ -230,7 +231,8 @@ namespace BaseData
                         return Integer + "." + strDecimalPlaces.Substring(0, 1) + @"M" + WhOrvarh;
                     } else if (EE >= 10000000000000) {
                         decimal dMillion = dEn / 1000000;
-                        int Integer = (int)dMillion;
+                        // 2.1e15 Wh 起超出 int，整数部分留在 decimal 里
+                        decimal Integer = decimal.Truncate(dMillion);
 
                         return Integer + @"M" + WhOrvarh;
                     } else {

@@ -68,6 +68,7 @@ namespace BaseData
                 PingReply pr = ping.Send(strIP);
                 if (pr.Status == IPStatus.Success)
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     // Covers each blocking Send and Receive on this socket. A silent device makes
                     // Receive throw after iTimeOut ms, which ends in the catch.
@@ -87,6 +88,7 @@ namespace BaseData
             }
             catch (Exception er)
             {
+                CloseSocket();
                 modbusStatus = er.Message;
                 return false;
             }
@@ -108,6 +110,7 @@ namespace BaseData
                 PingReply pr = ping.Send(strIP);
                 if (pr.Status == IPStatus.Success)
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     // Stored in the field, so later strIP overloads use this timeout too.
                     this.iTimeOut = iTimeOut;
@@ -125,6 +128,7 @@ namespace BaseData
             }
             catch (Exception er)
             {
+                CloseSocket();
                 modbusStatus=er.Message;
                 return false;
             }
@@ -142,9 +146,7 @@ namespace BaseData
             {
                 if (ClientSocket != null)
                 {
-                    ClientSocket.Disconnect(false);
-                    ClientSocket.Close();
-                    ClientSocket = null;
+                    CloseSocket();
                     modbusStatus = "Close successed";
                 }
                 return true;
@@ -154,6 +156,18 @@ namespace BaseData
                 modbusStatus=er.Message;
                 return false;
             }
+        }
+
+        /// <summary>
+        /// 断开并释放 ClientSocket 后置空；未连上或对方已断开时 Disconnect 会抛出，照样关闭
+        /// </summary>
+        private void CloseSocket()
+        {
+            if (ClientSocket == null) return;
+            try { ClientSocket.Disconnect(false); }
+            catch { }
+            ClientSocket.Close();
+            ClientSocket = null;
         }
         #endregion
 
@@ -296,9 +310,10 @@ namespace BaseData
                 int result = 0;
                 try
                 {
-                    // This replaces whatever socket ClientSocket held, including one opened by
-                    // Open, and on success the field is left null. Overloads without strIP then
+                    // This closes and replaces whatever socket ClientSocket held, including one
+                    // opened by Open, and the field is left null. Overloads without strIP then
                     // find no connection until Open runs again.
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -322,6 +337,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + er.Message;
                     return false;
                 }
@@ -475,6 +491,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -497,6 +514,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + er.Message;
                     return false;
                 }
@@ -696,6 +714,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -718,6 +737,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + er.Message;
                     return false;
                 }
@@ -1061,6 +1081,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -1083,6 +1104,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + er.Message;
                     return false;
                 }
@@ -1265,6 +1287,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -1287,6 +1310,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + er.Message;
                     return false;
                 }
@@ -1467,6 +1491,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -1489,6 +1514,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + er.Message;
                     return false;
                 }
@@ -1650,6 +1676,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -1672,6 +1699,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + er.Message;
                     return false;
                 }
@@ -1832,6 +1860,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -1854,6 +1883,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + er.Message;
                     return false;
                 }
@@ -2012,6 +2042,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -2034,6 +2065,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + er.Message;
                     return false;
                 }
@@ -2195,6 +2227,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -2216,6 +2249,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + er.Message;
                     return false;
                 }
@@ -2376,6 +2410,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -2397,6 +2432,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + er.Message;
                     return false;
                 }
@@ -2555,6 +2591,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -2577,6 +2614,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + er.Message;
                     return false;
                 }
@@ -2752,6 +2790,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -2774,6 +2813,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in write event: " + er.Message;
                     return false;
                 }
@@ -2926,6 +2966,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -2948,6 +2989,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in write event: " + er.Message;
                     return false;
                 }
@@ -3094,6 +3136,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -3116,6 +3159,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in write event: " + er.Message;
                     return false;
                 }
@@ -3310,6 +3354,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -3332,6 +3377,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in write event: " + er.Message;
                     return false;
                 }
@@ -3631,6 +3677,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -3653,6 +3700,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in write event: " + er.Message;
                     return false;
                 }
@@ -3735,6 +3783,7 @@ namespace BaseData
                 int result = 0;
                 try
                 {
+                    CloseSocket();
                     ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait); 
@@ -3757,6 +3806,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in write event: " + er.Message;
                     return false;
                 }
@@ -3940,6 +3990,7 @@ namespace BaseData
                     PingReply pr = ping.Send(strIP);
                     if (pr.Status == IPStatus.Success)
                     {
+                        CloseSocket();
                         ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                         ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                         Thread.Sleep(iConnectBeginWait);
@@ -3968,6 +4019,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in test event: " + er.Message;
                     return false;
                 }
@@ -4080,6 +4132,7 @@ namespace BaseData
                     PingReply pr = ping.Send(strIP);
                     if (pr.Status == IPStatus.Success)
                     {
+                        CloseSocket();
                         ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                         ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                         Thread.Sleep(iConnectBeginWait);
@@ -4108,6 +4161,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + er.Message;
                     return false;
                 }
@@ -4262,6 +4316,7 @@ namespace BaseData
                     PingReply pr = ping.Send(strIP);
                     if (pr.Status == IPStatus.Success)
                     {
+                        CloseSocket();
                         ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                         ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                         Thread.Sleep(iConnectBeginWait);
@@ -4290,6 +4345,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in Write event: " + er.Message;
                     return false;
                 }
@@ -4444,6 +4500,7 @@ namespace BaseData
                     PingReply pr = ping.Send(strIP);
                     if (pr.Status == IPStatus.Success)
                     {
+                        CloseSocket();
                         ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                         ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                         Thread.Sleep(iConnectBeginWait);
@@ -4474,6 +4531,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in send event: " + er.Message;
                     return false;
                 }
@@ -4544,6 +4602,7 @@ namespace BaseData
                     PingReply pr = ping.Send(strIP);
                     if (pr.Status == IPStatus.Success)
                     {
+                        CloseSocket();
                         ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                         ClientSocket.SendTimeout = ClientSocket.ReceiveTimeout = iTimeOut;
                         Thread.Sleep(iConnectBeginWait);
@@ -4574,6 +4633,7 @@ namespace BaseData
                 }
                 catch (Exception er)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in send event: " + er.Message;
                     return false;
                 }

@@ -20,8 +20,8 @@ namespace BaseData
         /// </summary>
         public string modbusStatus;
         /// <summary>
-        /// Shared by the overloads that take no IP address. The overloads that take strIP replace
-        /// this field with a fresh socket and leave it null when they finish.
+        /// Shared by the overloads that take no IP address. The overloads that take strIP close
+        /// and replace this field with a fresh socket and leave it null when they finish.
         /// </summary>
         public Socket Socket;
         /// <summary>
@@ -55,6 +55,7 @@ namespace BaseData
                 System.Net.NetworkInformation.PingReply reply = pingSender.Send(strIP);
                 if (reply.Status == System.Net.NetworkInformation.IPStatus.Success)
                 {
+                    CloseSocket();
                     // IPv4 only, because the socket uses AddressFamily.InterNetwork.
                     Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
@@ -78,6 +79,7 @@ namespace BaseData
             }
             catch (Exception ex)
             {
+                CloseSocket();
                 modbusStatus = ex.Message;
                 return false;
             }
@@ -97,7 +99,7 @@ namespace BaseData
                 System.Net.NetworkInformation.PingReply reply = pingSender.Send(strIP);
                 if (reply.Status == System.Net.NetworkInformation.IPStatus.Success)
                 {
-
+                    CloseSocket();
                     Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
                     // The parameter shadows the field, so the this. qualifier is what makes the
@@ -119,6 +121,7 @@ namespace BaseData
             }
             catch (Exception ex)
             {
+                CloseSocket();
                 modbusStatus = ex.Message;
                 return false;
             }
@@ -135,12 +138,10 @@ namespace BaseData
                 if (Socket != null)
                 {
                     // Disconnect(false) means this socket cannot be reused, so a reconnect must go
-                    // through Open, which builds a new one.
-                    Socket.Disconnect(false);
-                    Socket.Close();
-                    // Nulling the field makes the shared-socket overloads fail, through a
-                    // NullReferenceException caught by their inner handler, until Open runs again.
-                    Socket = null; 
+                    // through Open, which builds a new one. Nulling the field makes the
+                    // shared-socket overloads fail, through a NullReferenceException caught by
+                    // their inner handler, until Open runs again.
+                    CloseSocket();
                     modbusStatus = "Close successed";
                 }
                 return true;
@@ -150,6 +151,18 @@ namespace BaseData
                 modbusStatus = ex.Message;
                 return false;
             }
+        }
+
+        /// <summary>
+        /// 断开并释放 Socket 后置空；未连上或对方已断开时 Disconnect 会抛出，照样关闭
+        /// </summary>
+        private void CloseSocket()
+        {
+            if (Socket == null) return;
+            try { Socket.Disconnect(false); }
+            catch { }
+            Socket.Close();
+            Socket = null;
         }
 
         /// <summary>
@@ -330,8 +343,9 @@ namespace BaseData
 
                 try
                 {
-                    // Replaces the Socket field. Any connection made earlier by Open is no longer
-                    // reachable through the field after this call.
+                    // Closes and replaces the Socket field, so a connection made earlier by Open
+                    // is closed by this call.
+                    CloseSocket();
                     Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     Socket.SendTimeout = Socket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait);
@@ -355,6 +369,7 @@ namespace BaseData
                 }
                 catch (Exception ex)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + ex.Message;
                     return false;
                 }
@@ -487,6 +502,7 @@ namespace BaseData
 
                 try
                 {
+                    CloseSocket();
                     Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     Socket.SendTimeout = Socket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait);
@@ -508,6 +524,7 @@ namespace BaseData
                 }
                 catch (Exception ex)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + ex.Message;
                     return false;
                 }
@@ -736,6 +753,7 @@ namespace BaseData
                 int receiveCount = 0;
                 try
                 {
+                    CloseSocket();
                     Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     Socket.SendTimeout = Socket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait);
@@ -757,6 +775,7 @@ namespace BaseData
                 }
                 catch (Exception ex)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + ex.Message;
                     return false;
                 }
@@ -1088,6 +1107,7 @@ namespace BaseData
                 int receiveCount = 0;
                 try
                 {
+                    CloseSocket();
                     Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     Socket.SendTimeout = Socket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait);
@@ -1109,6 +1129,7 @@ namespace BaseData
                 }
                 catch (Exception ex)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + ex.Message;
                     return false;
                 }
@@ -1273,6 +1294,7 @@ namespace BaseData
                 int receiveCount = 0;
                 try
                 {
+                    CloseSocket();
                     Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     Socket.SendTimeout = Socket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait);
@@ -1293,6 +1315,7 @@ namespace BaseData
                 }
                 catch (Exception ex)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + ex.Message;
                     return false;
                 }
@@ -1457,6 +1480,7 @@ namespace BaseData
                 int receiveCount = 0;
                 try
                 {
+                    CloseSocket();
                     Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     Socket.SendTimeout = Socket.ReceiveTimeout = iTimeOut;
                     Thread.Sleep(iConnectBeginWait);
@@ -1477,6 +1501,7 @@ namespace BaseData
                 }
                 catch (Exception ex)
                 {
+                    CloseSocket();
                     modbusStatus = "Error in read event: " + ex.Message;
                     return false;
                 }
@@ -2729,9 +2754,7 @@ namespace BaseData
                         int iReceiveCount = Socket.Receive(bReceiveData);
 
                         bResposeData = new byte[iReceiveCount];
-                        // Callers get the full 1024-byte receive buffer. Only the first
-                        // received-count bytes came from the device; the rest stay zero.
-                        bResposeData = bReceiveData;
+                        Array.Copy(bReceiveData, bResposeData, iReceiveCount);
 
                         modbusStatus = "Write successed";
                     }
@@ -2866,10 +2889,8 @@ namespace BaseData
                 for (int i = 0; i < bytes.Length; i++)
                 {
                     strText = strText + bytes[i].ToString("X2") + " ";
-                    // Each byte adds 3 characters, so the first carriage return comes after 20
-                    // bytes (60 characters). The extra character puts the length at 1 modulo 3,
-                    // and no later multiple of 60 is reached.
-                    if ((strText.Length % 60) == 0) strText += '\r';
+                    // A carriage return after every 20 bytes (60 characters).
+                    if (((i + 1) % 20) == 0) strText += '\r';
                 }
             }
             catch { }
