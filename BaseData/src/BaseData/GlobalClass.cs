@@ -342,7 +342,7 @@ namespace BaseData
         public static string MElecticEnergy(long EE,string WhOrvarh,bool blSiSheWuRu) {
             try {
 
-                float fEn = (float)EE;
+                float fEn = EE;
                 return GlobalClass.MElecticEnergy(fEn, WhOrvarh,blSiSheWuRu);
 
             } catch (Exception ex) {

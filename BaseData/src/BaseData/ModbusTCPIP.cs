@@ -186,12 +186,12 @@ namespace BaseData
                 // the length in bytes 4-5. The length is 6: the unit id plus the 5 bytes that
                 // follow it.
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
-                data[5] = (byte)6;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
+                data[5] = 6;
 
                 // Unit id, function code, then start address and register count, each high byte
                 // first.
@@ -241,7 +241,7 @@ namespace BaseData
                         // An exception reply from the device carries the function code with bit
                         // 0x80 set (0x83 here), so it fails this test. The status then shows the
                         // unit id and that returned code.
-                        if (receiveData[7] != (byte)3)//not fun 3
+                        if (receiveData[7] != 3)//not fun 3
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -256,9 +256,9 @@ namespace BaseData
                             {
                                 // High byte first, two's complement: bytes FF FE become -2 and 00
                                 // 7B becomes 123.
-                                values[i] = (short)receiveData[2 * i + 9];
+                                values[i] = receiveData[2 * i + 9];
                                 values[i] <<= 8;
-                                values[i] += (short)receiveData[2 * i + 9 + 1];
+                                values[i] += receiveData[2 * i + 9 + 1];
                             }
                             modbusStatus = "Read successful";
                             return true;
@@ -292,12 +292,12 @@ namespace BaseData
             try
             {
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
-                data[5] = (byte)6;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
+                data[5] = 6;
 
                 data[6] = address;
                 data[7] = 3;
@@ -345,7 +345,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)3)//not fun 3
+                        if (receiveData[7] != 3)//not fun 3
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -354,9 +354,9 @@ namespace BaseData
                         {
                             for (int i = 0; i < (result - 6 - 3) / 2; i++)
                             {
-                                values[i] = (short)receiveData[2 * i + 9];
+                                values[i] = receiveData[2 * i + 9];
                                 values[i] <<= 8;
-                                values[i] += (short)receiveData[2 * i + 9 + 1];
+                                values[i] += receiveData[2 * i + 9 + 1];
                             }
                             modbusStatus = "Read successful";
                             return true;
@@ -390,12 +390,12 @@ namespace BaseData
             try
             {
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
-                data[5] = (byte)6;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
+                data[5] = 6;
 
                 data[6] = address;
                 data[7] = 3;
@@ -429,7 +429,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)3)//not fun 3
+                        if (receiveData[7] != 3)//not fun 3
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -473,12 +473,12 @@ namespace BaseData
             try
             {
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
-                data[5] = (byte)6;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
+                data[5] = 6;
 
                 data[6] = address;
                 data[7] = 3;
@@ -522,7 +522,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)3)//not fun 3
+                        if (receiveData[7] != 3)//not fun 3
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -571,11 +571,11 @@ namespace BaseData
                 // 9 bytes for the header, unit id, function code and byte count, plus 7 per row.
                 // Example: 2 rows give 23 bytes, data[5] = 17 and data[8] = 14.
                 byte[] data = new byte[9 + 7 * iArrFileRecord.GetLength(0)];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 // Only the low length byte is written; 3 + 7 × rows fits it up to 36 rows.
                 data[5] = (byte)(data.Length - 6);
 
@@ -626,7 +626,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)20)//not fun 20
+                        if (receiveData[7] != 20)//not fun 20
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -685,11 +685,11 @@ namespace BaseData
             try
             {
                 byte[] data = new byte[9 + 7 * iArrFileRecord.GetLength(0)];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = bDeviceAddress;
@@ -745,7 +745,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)20)//not fun 20
+                        if (receiveData[7] != 20)//not fun 20
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -891,11 +891,11 @@ namespace BaseData
                 ushort iregisters = (ushort)iCoils;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -930,7 +930,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)1)//not fun 1
+                        if (receiveData[7] != 1)//not fun 1
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -978,11 +978,11 @@ namespace BaseData
                 ushort iregisters = (ushort)iCoils;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -1017,7 +1017,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)1)//not fun 1
+                        if (receiveData[7] != 1)//not fun 1
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -1063,11 +1063,11 @@ namespace BaseData
                 ushort iregisters = (ushort)iCoils;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -1112,7 +1112,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)1)//not fun 1
+                        if (receiveData[7] != 1)//not fun 1
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -1161,11 +1161,11 @@ namespace BaseData
                 ushort iregisters = (ushort)idisscreteRegister;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -1200,7 +1200,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)2)//not fun 
+                        if (receiveData[7] != 2)//not fun 
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -1216,21 +1216,21 @@ namespace BaseData
                             {
                                 if (iodd == 0)
                                 {
-                                    uvalues[i] = (ushort)receiveData[2 * i + 9];
+                                    uvalues[i] = receiveData[2 * i + 9];
                                     uvalues[i] <<= 8;
-                                    uvalues[i] += (ushort)receiveData[2 * i + 9 + 1];
+                                    uvalues[i] += receiveData[2 * i + 9 + 1];
                                 }
                                 else
                                 {
                                     if (i + 1 == ifull + iodd)
                                     {
-                                        uvalues[i] = (ushort)receiveData[2 * i + 9];
+                                        uvalues[i] = receiveData[2 * i + 9];
                                     }
                                     else
                                     {
-                                        uvalues[i] = (ushort)receiveData[2 * i + 9];
+                                        uvalues[i] = receiveData[2 * i + 9];
                                         uvalues[i] <<= 8;
-                                        uvalues[i] += (ushort)receiveData[2 * i + 9 + 1];
+                                        uvalues[i] += receiveData[2 * i + 9 + 1];
                                     }
                                 }
                             }
@@ -1269,11 +1269,11 @@ namespace BaseData
                 ushort iregisters = (ushort)idisscreteRegister;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -1318,7 +1318,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)2)//not fun 
+                        if (receiveData[7] != 2)//not fun 
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -1331,21 +1331,21 @@ namespace BaseData
                             {
                                 if (iodd == 0)
                                 {
-                                    uvalues[i] = (ushort)receiveData[2 * i + 9];
+                                    uvalues[i] = receiveData[2 * i + 9];
                                     uvalues[i] <<= 8;
-                                    uvalues[i] += (ushort)receiveData[2 * i + 9 + 1];
+                                    uvalues[i] += receiveData[2 * i + 9 + 1];
                                 }
                                 else
                                 {
                                     if (i + 1 == ifull + iodd)
                                     {
-                                        uvalues[i] = (ushort)receiveData[2 * i + 9];
+                                        uvalues[i] = receiveData[2 * i + 9];
                                     }
                                     else
                                     {
-                                        uvalues[i] = (ushort)receiveData[2 * i + 9];
+                                        uvalues[i] = receiveData[2 * i + 9];
                                         uvalues[i] <<= 8;
-                                        uvalues[i] += (ushort)receiveData[2 * i + 9 + 1];
+                                        uvalues[i] += receiveData[2 * i + 9 + 1];
                                     }
                                 }
                             }
@@ -1384,11 +1384,11 @@ namespace BaseData
                 ushort iregisters = (ushort)idisscreteRegister;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -1423,7 +1423,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)2)//not fun 
+                        if (receiveData[7] != 2)//not fun 
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -1473,11 +1473,11 @@ namespace BaseData
                 ushort iregisters = (ushort)idisscreteRegister;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -1522,7 +1522,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)2)//not fun 
+                        if (receiveData[7] != 2)//not fun 
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -1571,11 +1571,11 @@ namespace BaseData
                 ushort iregistersTemp = (ushort)iregisters;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -1610,7 +1610,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)3)//not fun 
+                        if (receiveData[7] != 3)//not fun 
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -1619,9 +1619,9 @@ namespace BaseData
                         {
                             for (int i = 0; i < (result - 6 - 3) / 2; i++)
                             {
-                                values[i] = (short)receiveData[2 * i + 9];
+                                values[i] = receiveData[2 * i + 9];
                                 values[i] <<= 8;
-                                values[i] += (short)receiveData[2 * i + 9 + 1];
+                                values[i] += receiveData[2 * i + 9 + 1];
                             }
                             modbusStatus = "Read successful";
                             return true;
@@ -1658,11 +1658,11 @@ namespace BaseData
                 ushort iregistersTemp = (ushort)iregisters;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -1707,7 +1707,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)3)//not fun 
+                        if (receiveData[7] != 3)//not fun 
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -1716,9 +1716,9 @@ namespace BaseData
                         {
                             for (int i = 0; i < (result - 6 - 3) / 2; i++)
                             {
-                                values[i] = (short)receiveData[2 * i + 9];
+                                values[i] = receiveData[2 * i + 9];
                                 values[i] <<= 8;
-                                values[i] += (short)receiveData[2 * i + 9 + 1];
+                                values[i] += receiveData[2 * i + 9 + 1];
                             }
                             modbusStatus = "Read successful";
                             return true;
@@ -1755,11 +1755,11 @@ namespace BaseData
                 ushort iregistersTemp = (ushort)iregisters;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -1794,7 +1794,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)3)//not fun 
+                        if (receiveData[7] != 3)//not fun 
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -1805,7 +1805,7 @@ namespace BaseData
                             {
                                 uvalues[i] = receiveData[2 * i + 9];
                                 uvalues[i] <<= 8;
-                                uvalues[i] += (ushort)receiveData[2 * i + 9 + 1];
+                                uvalues[i] += receiveData[2 * i + 9 + 1];
                             }
                             modbusStatus = "Read successful";
                             return true;
@@ -1842,11 +1842,11 @@ namespace BaseData
                 ushort iregistersTemp = (ushort)iregisters;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -1891,7 +1891,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)3)//not fun 
+                        if (receiveData[7] != 3)//not fun 
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -1902,7 +1902,7 @@ namespace BaseData
                             {
                                 uvalues[i] = receiveData[2 * i + 9];
                                 uvalues[i] <<= 8;
-                                uvalues[i] += (ushort)receiveData[2 * i + 9 + 1];
+                                uvalues[i] += receiveData[2 * i + 9 + 1];
                             }
                             modbusStatus = "Read successful";
                             return true;
@@ -1939,11 +1939,11 @@ namespace BaseData
                 ushort iregistersTemp = (ushort)iregisters;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -1978,7 +1978,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)3)//not fun 3
+                        if (receiveData[7] != 3)//not fun 3
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -2024,11 +2024,11 @@ namespace BaseData
                 ushort iregistersTemp = (ushort)iregisters;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -2073,7 +2073,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)3)//not fun 3
+                        if (receiveData[7] != 3)//not fun 3
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -2122,11 +2122,11 @@ namespace BaseData
                 ushort iregistersTemp = (ushort)iregisters;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -2161,7 +2161,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)4)//not fun 4
+                        if (receiveData[7] != 4)//not fun 4
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -2170,9 +2170,9 @@ namespace BaseData
                         {
                             for (int i = 0; i < (result - 6 - 3) / 2; i++)
                             {
-                                values[i] = (short)receiveData[2 * i + 9];
+                                values[i] = receiveData[2 * i + 9];
                                 values[i] <<= 8;
-                                values[i] += (short)receiveData[2 * i + 9 + 1];
+                                values[i] += receiveData[2 * i + 9 + 1];
                             }
                             modbusStatus = "Read successful";
                             return true;
@@ -2209,11 +2209,11 @@ namespace BaseData
                 ushort iregistersTemp = (ushort)iregisters;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -2257,7 +2257,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)4)//not fun 4
+                        if (receiveData[7] != 4)//not fun 4
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -2266,9 +2266,9 @@ namespace BaseData
                         {
                             for (int i = 0; i < (result - 6 - 3) / 2; i++)
                             {
-                                values[i] = (short)receiveData[2 * i + 9];
+                                values[i] = receiveData[2 * i + 9];
                                 values[i] <<= 8;
-                                values[i] += (short)receiveData[2 * i + 9 + 1];
+                                values[i] += receiveData[2 * i + 9 + 1];
                             }
                             modbusStatus = "Read successful";
                             return true;
@@ -2305,11 +2305,11 @@ namespace BaseData
                 ushort iregistersTemp = (ushort)iregisters;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -2344,7 +2344,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)4)//not fun 
+                        if (receiveData[7] != 4)//not fun 
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -2355,7 +2355,7 @@ namespace BaseData
                             {
                                 uvalues[i] = receiveData[2 * i + 9];
                                 uvalues[i] <<= 8;
-                                uvalues[i] += (ushort)receiveData[2 * i + 9 + 1];
+                                uvalues[i] += receiveData[2 * i + 9 + 1];
                             }
                             modbusStatus = "Read successful";
                             return true;
@@ -2392,11 +2392,11 @@ namespace BaseData
                 ushort iregistersTemp = (ushort)iregisters;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -2440,7 +2440,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)4)//not fun 
+                        if (receiveData[7] != 4)//not fun 
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -2451,7 +2451,7 @@ namespace BaseData
                             {
                                 uvalues[i] = receiveData[2 * i + 9];
                                 uvalues[i] <<= 8;
-                                uvalues[i] += (ushort)receiveData[2 * i + 9 + 1];
+                                uvalues[i] += receiveData[2 * i + 9 + 1];
                             }
                             modbusStatus = "Read successful";
                             return true;
@@ -2488,11 +2488,11 @@ namespace BaseData
                 ushort iregistersTemp = (ushort)iregisters;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -2527,7 +2527,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)4)//not fun 4
+                        if (receiveData[7] != 4)//not fun 4
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -2573,11 +2573,11 @@ namespace BaseData
                 ushort iregistersTemp = (ushort)iregisters;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -2622,7 +2622,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)4)//not fun 
+                        if (receiveData[7] != 4)//not fun 
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -2682,11 +2682,11 @@ namespace BaseData
                 }
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -2721,7 +2721,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)5)//not fun 5
+                        if (receiveData[7] != 5)//not fun 5
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -2772,11 +2772,11 @@ namespace BaseData
                 }
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -2821,7 +2821,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)5)//not fun 5
+                        if (receiveData[7] != 5)//not fun 5
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -2866,11 +2866,11 @@ namespace BaseData
                 ushort iregisterAddress = (ushort)Convert.ToInt16(strregisterAddress, 16);
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -2907,7 +2907,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)6)//not fun 6
+                        if (receiveData[7] != 6)//not fun 6
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -2948,11 +2948,11 @@ namespace BaseData
                 ushort iregisterAddress = (ushort)Convert.ToInt16(strregisterAddress, 16);
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -2997,7 +2997,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)6)//not fun 6
+                        if (receiveData[7] != 6)//not fun 6
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -3038,11 +3038,11 @@ namespace BaseData
                 ushort iregisterAddress = (ushort)Convert.ToInt16(strregisterAddress, 16);
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -3077,7 +3077,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)6)//not fun 6
+                        if (receiveData[7] != 6)//not fun 6
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -3118,11 +3118,11 @@ namespace BaseData
                 ushort iregisterAddress = (ushort)Convert.ToInt16(strregisterAddress, 16);
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -3167,7 +3167,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)6)//not fun 
+                        if (receiveData[7] != 6)//not fun 
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -3213,11 +3213,11 @@ namespace BaseData
                 // The byte count is ceil(coils / 8): 10 coils give 2 data bytes, a 15-byte frame
                 // and data[5] = 9.
                 byte[] data = new byte[13 + (iCoilssTemp / 8 + (iCoilssTemp % 8 == 0 ? 0 : 1))];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -3277,7 +3277,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)15)//not fun 15
+                        if (receiveData[7] != 15)//not fun 15
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -3318,11 +3318,11 @@ namespace BaseData
                 ushort iStart = (ushort)Convert.ToInt16(strStart, 16);
                 ushort iCoilssTemp = (ushort)iCoils;
                 byte[] data = new byte[13 + (iCoilssTemp / 8 + (iCoilssTemp % 8 == 0 ? 0 : 1))];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -3385,7 +3385,7 @@ namespace BaseData
                 {
                     if (receiveData[5] == result - 6)//all recieve packet received
                     {
-                        if (receiveData[7] != (byte)15)//not fun 15
+                        if (receiveData[7] != 15)//not fun 15
                         {
                             modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                             return false;
@@ -3429,7 +3429,7 @@ namespace BaseData
                 ushort[] uvalues = new ushort[values.Length/2];
                 for (int i = 0; i < uvalues.Length; i++)
                 {
-                    uvalues[i] = (ushort)(BaseData.ByteToUInt16(values, i * 2));
+                    uvalues[i] = BaseData.ByteToUInt16(values, i * 2);
                 }
                 return SendFc16(strDeviceAddress, strStart, iregisters, uvalues);
             }
@@ -3454,11 +3454,11 @@ namespace BaseData
                 // data[12] = 4. The length byte 7 + 2n fits one byte up to n = 124, and the byte
                 // count 2n up to n = 127.
                 byte[] data = new byte[13 + 2 * iregistersTemp];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -3509,7 +3509,7 @@ namespace BaseData
                         if (result > 7)
                         {
 
-                            if (receiveData[7] != (byte)16)//not fun 16
+                            if (receiveData[7] != 16)//not fun 16
                             {
                                 modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                                 return false;
@@ -3556,11 +3556,11 @@ namespace BaseData
                 ushort iStart = (ushort)Convert.ToInt16(strStart, 16);
                 ushort iregistersTemp = (ushort)iregisters;
                 byte[] data = new byte[13 + 2 * iregistersTemp];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -3605,7 +3605,7 @@ namespace BaseData
                         if (result > 7)
                         {
 
-                            if (receiveData[7] != (byte)16)//not fun 16
+                            if (receiveData[7] != 16)//not fun 16
                             {
                                 modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                                 return false;
@@ -3652,11 +3652,11 @@ namespace BaseData
                 ushort iStart = (ushort)Convert.ToInt16(strStart, 16);
                 ushort iregistersTemp = (ushort)iregisters;
                 byte[] data = new byte[13 + 2 * iregistersTemp];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -3711,7 +3711,7 @@ namespace BaseData
                         if (result > 7)
                         {
 
-                            if (receiveData[7] != (byte)16)//not fun 16
+                            if (receiveData[7] != 16)//not fun 16
                             {
                                 modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                                 return false;
@@ -3758,11 +3758,11 @@ namespace BaseData
                 ushort iStart = (ushort)Convert.ToInt16(strStart, 16);
                 ushort iregistersTemp = (ushort)iregisters;
                 byte[] data = new byte[13 + 2 * iregistersTemp];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -3817,7 +3817,7 @@ namespace BaseData
                         if (result > 7)
                         {
 
-                            if (receiveData[7] != (byte)16)//not fun 16
+                            if (receiveData[7] != 16)//not fun 16
                             {
                                 modbusStatus = "Error Code: " + receiveData[6].ToString("X2") + " " + receiveData[7].ToString("X2");
                                 return false;
@@ -3906,11 +3906,11 @@ namespace BaseData
                 ushort iregisters = 1;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -3968,11 +3968,11 @@ namespace BaseData
                 ushort iregisters = 1;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -4049,11 +4049,11 @@ namespace BaseData
                 ushort iregisters = 1;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -4110,11 +4110,11 @@ namespace BaseData
                 ushort iregisters = 1;
 
                 byte[] data = new byte[12];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 data[6] = iDeviceAddress;
@@ -4193,11 +4193,11 @@ namespace BaseData
                 // bytes behind the header, with data[5] = 8. message needs at least 2 bytes,
                 // otherwise the array size is negative and the call returns false.
                 byte[] data = new byte[message.Length - 2 + 6];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 for (int i = 6; i < data.Length; i++)
@@ -4243,11 +4243,11 @@ namespace BaseData
             try
             {
                 byte[] data = new byte[message.Length - 2 + 6];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 for (int i = 6; i < data.Length; i++)
@@ -4299,11 +4299,11 @@ namespace BaseData
             try
             {
                 byte[] data = new byte[message.Length - 2 + 6];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 for (int i = 6; i < data.Length; i++)
@@ -4380,11 +4380,11 @@ namespace BaseData
                 // The header is added here, so the text starts at the unit id: "0103000A0001"
                 // makes a 12-byte frame with data[5] = 6.
                 byte[] data = new byte[6 + strSendData.Length / 2];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 for (int i = 0; i < data.Length - 6; i++)
@@ -4468,11 +4468,11 @@ namespace BaseData
             try
             {
                 byte[] data = new byte[6 + strSendData.Length / 2];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 for (int i = 0; i < data.Length - 6; i++)
@@ -4570,11 +4570,11 @@ namespace BaseData
             try
             {
                 byte[] data = new byte[6 + strSendData.Length / 2];
-                data[0] = (byte)0;
-                data[1] = (byte)0;
-                data[2] = (byte)0;
-                data[3] = (byte)0;
-                data[4] = (byte)0;
+                data[0] = 0;
+                data[1] = 0;
+                data[2] = 0;
+                data[3] = 0;
+                data[4] = 0;
                 data[5] = (byte)(data.Length - 6);
 
                 for (int i = 0; i < data.Length - 6; i++)

@@ -2026,7 +2026,7 @@ namespace BaseData
                 byte[] CRC = new byte[2];
 
                 message[0] = address;
-                message[1] = (byte)5;
+                message[1] = 5;
                 message[2] = (byte)(start >> 8);
                 message[3] = (byte)start;
                 message[4] = (byte)(uvalue >> 8);
@@ -2105,7 +2105,7 @@ namespace BaseData
                 byte[] CRC = new byte[2];
 
                 message[0] = address;
-                message[1] = (byte)6;
+                message[1] = 6;
                 message[2] = (byte)(start >> 8);
                 message[3] = (byte)start;
                 // The cast to byte keeps the low 8 bits of the arithmetic shift, so -2 goes out as
@@ -2182,7 +2182,7 @@ namespace BaseData
                 byte[] CRC = new byte[2];
 
                 message[0] = address;
-                message[1] = (byte)6;
+                message[1] = 6;
                 message[2] = (byte)(start >> 8);
                 message[3] = (byte)start;
                 message[4] = (byte)(value >> 8);
@@ -2805,7 +2805,7 @@ namespace BaseData
                     {
                         // Each pair of hex digits is one byte. A pair that is not hex throws, and
                         // the outer catch reports it.
-                        bIndividualData[i] =(byte)(ushort) Convert.ToInt16(strSendData.Substring(i * 2, 2), 16);
+                        bIndividualData[i] =(byte)Convert.ToInt16(strSendData.Substring(i * 2, 2), 16);
                     }
 
                     byte[] bArrayCRC = new byte[2];
