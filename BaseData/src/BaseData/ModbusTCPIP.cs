@@ -3230,8 +3230,7 @@ namespace BaseData
                 // Up to 8 coils the whole string is used as it stands, without padding.
                 if (data[12] == 1)
                 {
-                    string svalues = values;
-                    UInt16 uivalues = Convert.ToUInt16(BaseData.StringDaoZhi(svalues), 2);
+                    UInt16 uivalues = Convert.ToUInt16(BaseData.StringDaoZhi(values), 2);
                     data[13] = (byte)uivalues;
                 }
                 else
@@ -3334,8 +3333,7 @@ namespace BaseData
                 data[12] = (byte)(iCoilssTemp / 8 + (iCoilssTemp % 8 == 0 ? 0 : 1));
                 if (data[12] == 1)
                 {
-                    string svalues = values;
-                    UInt16 uivalues = Convert.ToUInt16(BaseData.StringDaoZhi(svalues), 2);
+                    UInt16 uivalues = Convert.ToUInt16(BaseData.StringDaoZhi(values), 2);
                     data[13] = (byte)uivalues;
                 }
                 else
@@ -3897,11 +3895,10 @@ namespace BaseData
         /// reply byte counts as success, even an exception reply. A zero-byte read returns false
         /// and leaves modbusStatus as it was.
         /// </summary>
-        public bool TestConnection(byte strDeviceAddress)
+        public bool TestConnection(byte iDeviceAddress)
         {
             try
             {
-                byte iDeviceAddress = Convert.ToByte(strDeviceAddress);
                 ushort iStart = 1;
                 ushort iregisters = 1;
 
@@ -3959,11 +3956,10 @@ namespace BaseData
         /// Same test over a connection of its own, made after a ping; the socket is closed right
         /// after the read.
         /// </summary>
-        public bool TestConnection(string strIP, int iPort, byte strDeviceAddress)
+        public bool TestConnection(string strIP, int iPort, byte iDeviceAddress)
         {
             try
             {
-                byte iDeviceAddress = Convert.ToByte(strDeviceAddress);
                 ushort iStart = 1;
                 ushort iregisters = 1;
 
@@ -4040,11 +4036,10 @@ namespace BaseData
         /// <summary>
         /// Like the first link test, but at the hex address strStart.
         /// </summary>
-        public bool TestConnection(byte strDeviceAddress, string strStart)
+        public bool TestConnection(byte iDeviceAddress, string strStart)
         {
             try
             {
-                byte iDeviceAddress = Convert.ToByte(strDeviceAddress);
                 ushort iStart = (ushort)Convert.ToInt16(strStart, 16);
                 ushort iregisters = 1;
 
@@ -4101,11 +4096,10 @@ namespace BaseData
         /// <summary>
         /// Like the test above at strStart, over a connection of its own made after a ping.
         /// </summary>
-        public bool TestConnection(string strIP, int iPort, byte strDeviceAddress, string strStart)
+        public bool TestConnection(string strIP, int iPort, byte iDeviceAddress, string strStart)
         {
             try
             {
-                byte iDeviceAddress = Convert.ToByte(strDeviceAddress);
                 ushort iStart = (ushort)Convert.ToInt16(strStart, 16);
                 ushort iregisters = 1;
 

@@ -2549,11 +2549,10 @@ namespace BaseData
         }
 
         //************************自加方法*****************************//
-        public bool TestConnection(byte strDeviceAddress)
+        public bool TestConnection(byte address)
         {
             try
             {
-                byte address = Convert.ToByte(strDeviceAddress); //byte value format
                 ushort start = 1;
                 ushort registers = 1;
                 //Function 4 request is always 8 bytes:
@@ -2606,11 +2605,10 @@ namespace BaseData
         /// <summary>
         /// Same liveness check, but at the hexadecimal start address given.
         /// </summary>
-        public bool TestConnection(byte strDeviceAddress, string strStart)
+        public bool TestConnection(byte address, string strStart)
         {
             try
             {
-               byte address = Convert.ToByte(strDeviceAddress); //byte value format
                 ushort start = (ushort)Convert.ToInt16(strStart, 16);//16进制转换
                 ushort registers = 1;
                 //Function 4 request is always 8 bytes:
