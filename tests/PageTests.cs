@@ -29,7 +29,7 @@ namespace RIDCMC.Tests
             Ui.Field<TextBox>(page, "txt_Port").Text = TestDevice.iTcpPort.ToString();
             Ui.Field<Button>(page, "btn_Connect").PerformClick();
             Assert.Equal(TestDevice.strVersion, Ui.Field<TextBox>(page, "txt_Version").Text);
-            Assert.True(GlobalClass.clsbool.StrValue);
+            Assert.True(GlobalClass.clsbool.Value);
             Assert.Equal(TestDevice.iTcpPort, GlobalClass.iPort);
             Assert.Equal(System.Drawing.Color.Lime, Ui.Field<Label>(page, "lbl_State").BackColor);
 
@@ -50,7 +50,7 @@ namespace RIDCMC.Tests
             Ui.Field<TextBox>(page, "txt_Port").Text = iPort.ToString();
             Ui.Field<Button>(page, "btn_Connect").PerformClick();
             Assert.StartsWith("Error in read event", Ui.Field<TextBox>(page, "txt_Version").Text);
-            Assert.False(GlobalClass.clsbool.StrValue);
+            Assert.False(GlobalClass.clsbool.Value);
             Assert.False(GlobalClass.clsbool.led);
             frm.Close();
         }

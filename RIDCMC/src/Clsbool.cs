@@ -3,17 +3,17 @@ namespace RIDCMC
 {
     public class Clsbool
     {
-        private bool strValue;
+        private bool blValue;
         //定义一个事件，响应属性值改变的情况
         public event EventHandler ValueChanged;
         //属性值改变时要进行的操作
-        public bool StrValue
+        public bool Value
         {
-            get { return strValue; }
+            get { return blValue; }
             // Every set raises ValueChanged, even when the new value equals the old one.
             set
             {
-                strValue = value;
+                blValue = value;
                 OnValueChange();
             }
         }

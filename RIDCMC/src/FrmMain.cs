@@ -36,9 +36,9 @@ namespace RIDCMC
                         // language change: 0 is the connection page, 2 is the settings page.
                         GlobalClass.FormType = 0;
                         
-                        // Setting StrValue raises ValueChanged on the shared flag before the page
+                        // Setting Value raises ValueChanged on the shared flag before the page
                         // is shown.
-                        GlobalClass.clsbool.StrValue = false;
+                        GlobalClass.clsbool.Value = false;
                         GlobalClass.clsbool.led = false;
                         // One connection page is kept and reused; a new one is built only when
                         // none exists or the last one was disposed.
@@ -65,7 +65,7 @@ namespace RIDCMC
                     case "TSMI_Setup":
                         GlobalClass.FormType = 2;
                        
-                        GlobalClass.clsbool.StrValue = false;
+                        GlobalClass.clsbool.Value = false;
                         GlobalClass.clsbool.led = false;
                         if (frmset == null || frmset.IsDisposed)
                         {

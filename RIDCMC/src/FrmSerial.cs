@@ -45,7 +45,7 @@ namespace RIDCMC
 
         private void clsbool_ValueChanged(object sender, EventArgs e)
         {
-            lbl_State.BackColor = GlobalClass.clsbool.StrValue ? Color.Lime : Color.Gray;
+            lbl_State.BackColor = GlobalClass.clsbool.Value ? Color.Lime : Color.Gray;
         }
 
         #region 多语言
@@ -88,7 +88,7 @@ namespace RIDCMC
                 string messageH = "";
                 bool blConnect = SharingFunction.GETorSET(GlobalClass.strIP, GlobalClass.iPort, GlobalClass.strPortName, GlobalClass.iBaudRate, GlobalClass.iDatabits, GlobalClass.strParity, GlobalClass.strStopbits, GlobalClass.iWritetimeout, GlobalClass.iReadtimeout, GlobalClass.strAddress, "03", "ff00", ref buff, ref messageH);
                 GlobalClass.clsbool.led = blConnect;
-                GlobalClass.clsbool.StrValue = blConnect;
+                GlobalClass.clsbool.Value = blConnect;
                 txt_Version.Text = blConnect ? Encoding.Default.GetString(buff, 0, 32).TrimEnd('\0') : messageH;
             }
             catch (Exception ex)
